@@ -1,0 +1,5 @@
+public enum GameType
+{
+    Match = 5,
+    Private = 6
+}

@@ -1,0 +1,6 @@
+public class PurchaseProduct
+{
+    public string productId;
+    public string price;
+    public string currencyCode;
+}

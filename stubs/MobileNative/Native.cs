@@ -1,0 +1,22 @@
+// Stand-in for the device side of the native plugin: the share sheet and the dialog print what they would show; nobody taps.
+using System;
+using UnityEngine;
+
+namespace NativeKit
+{
+    public static class NativeShare
+    {
+        public static void Share(Texture2D image, string text)
+        {
+            Debug.Log("Share sheet: image " + (image != null ? image.width + "x" + image.height : "none") + ", text \"" + text + "\"");
+        }
+    }
+
+    public static class NativeDialog
+    {
+        public static void Show(string title, string message, string yes, string no, Action<bool> onAnswer)
+        {
+            Debug.Log("Dialog: " + title + " | " + message + " [" + yes + "] [" + no + "]");
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+
+// A player at the host: typed commands in, the host's output and screen back.
+public class Play
+{
+    public readonly StringWriter output = new StringWriter();
+    public readonly Session session;
+
+    public Play()
+    {
+        Console.SetOut(output);
+        session = new Session(output);
+    }
+
+    public string Do(params string[] commands)
+    {
+        int from = output.GetStringBuilder().Length;
+        foreach (string command in commands)
+        {
+            session.Execute(command);
+        }
+        return output.ToString().Substring(from);
+    }
+
+    public string Screen()
+    {
+        return session.Screen();
+    }
+}
