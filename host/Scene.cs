@@ -216,7 +216,7 @@ public static class Scene
         Wire(sp);
         GameObject nm = Obj("NoticeMsg", spGo.transform);
         nm.AddComponent<UILabel>();
-        nm.AddComponent<NoticeMsg>().v = 60;
+        nm.AddComponent<NoticeMsg>().v = 0.2f; // world units a second: 64 px under the UI root's scale
         GameObject snd = Button("sound_btn", spGo.transform);
         snd.AddComponent<SoundBtn>().sprite = snd.GetComponent<UISprite>();
 

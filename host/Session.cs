@@ -12,6 +12,7 @@ public class Session
 {
     public const float FrameTime = 1f / 30f;
     public bool quit;
+    int heard;
     readonly TextWriter o;
     static readonly string[] popups = { "Alert", "NoticeWin", "CheckInWin", "LoginWin", "BindWin", "Loading", "ReconnectPage", "ConnectingPage" };
 
@@ -132,7 +133,9 @@ public class Session
                 o.WriteLine("room " + PhotonServer.AddRoom(a[2], max, props, props.Keys.Select(x => x.ToString()).ToArray(), players));
                 return true;
             case "join":
-                Hashtable pp = new Hashtable { { "playerName", a.Length > 3 ? a[3] : a[2] }, { "lv", a.Length > 4 ? int.Parse(a[4]) : 1 } };
+                string[] j = a.Where(x => !x.Contains('=')).ToArray();
+                Hashtable pp = new Hashtable { { "playerName", j.Length > 3 ? j[3] : j[2] }, { "lv", j.Length > 4 ? int.Parse(j[4]) : 1 } };
+                foreach (string kv in a.Skip(3).Where(x => x.Contains('='))) pp[kv.Split('=')[0]] = Value(kv.Split('=')[1]);
                 if (PhotonServer.RemoteJoin(a[2], pp) == null) o.WriteLine("no room to join, or it is full");
                 return true;
             case "leave":
@@ -140,6 +143,8 @@ public class Session
                 return true;
             case "drop": PhotonServer.Drop(); return true;
             case "api":
+                // Purchases reach the server only through the store.
+                if (a[2] == "verify_iap") break;
                 WWWForm form = new WWWForm();
                 form.AddField("cmd", a[2]);
                 foreach (string kv in a.Skip(3)) form.AddField(kv.Substring(0, kv.IndexOf('=')), kv.Substring(kv.IndexOf('=') + 1));
@@ -155,7 +160,7 @@ public class Session
                 TNet.TNManager.Deliver("Message", a[2] + "|" + a[3], a[4], a.Length > 5 ? string.Join(" ", a.Skip(5)) : "");
                 return true;
         }
-        o.WriteLine("remote: room NAME MAX [k=v..] [players=N] | join ID [NAME] [LV] | leave ID | drop | api CMD [k=v..] | online NAME [STATE] [LV] | offline NAME | msg ID NICK MSG [PARAM]");
+        o.WriteLine("remote: room NAME MAX [k=v..] [players=N] | join ID [NAME] [LV] [k=v..] | leave ID | drop | api CMD [k=v..] | online NAME [STATE] [LV] | offline NAME | msg ID NICK MSG [PARAM]");
         return false;
     }
 
@@ -207,6 +212,12 @@ public class Session
         if (GUI.buttons.Count > 0)
             sb.AppendLine("== gui: " + string.Join(" ", GUI.buttons.Select(b => "[" + (b.caption.Length > 0 ? b.caption.Replace("\n", " ") : "at " + (int)(b.rect.x + b.rect.width / 2) + " " + (int)(b.rect.y + b.rect.height / 2)) + "]")));
         foreach (string l in GUI.labels) sb.AppendLine("  gui: " + l);
+        // What is heard: the music, whether muted, and the effects since the last look.
+        List<string> played = AudioSource.played;
+        string bgm = played.LastOrDefault(s => s.StartsWith("bgm "));
+        string sfx = string.Join(", ", played.Skip(heard).Where(s => s.StartsWith("sfx ")).GroupBy(s => s.Substring(4)).Select(g => g.Key + (g.Count() > 1 ? " x" + g.Count() : "")));
+        heard = played.Count;
+        if (bgm != null) sb.AppendLine("== sound: music " + bgm.Substring(4) + (AudioListener.volume == 0 ? " (muted)" : "") + (sfx.Length > 0 ? "; effects " + sfx : ""));
         return sb.ToString();
     }
 

@@ -180,7 +180,7 @@ public class AdBridge : MonoBehaviour {
 			BridgeToAdmob.RequestInterstital ();
 		}
 		if(interstital == "baiduappx") {
-			trace("AdBridge :: Request Interstital admob");
+			trace("AdBridge :: Request Interstital baiduappx");
 			BridgeToBaiduAppX.RequestInterstital();
 		}
 	}

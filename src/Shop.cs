@@ -63,8 +63,8 @@ public class Shop : MonoBehaviour {
         item.gameObject.SetActive(false);
         grid.gameObject.DestroyChildren();
         // Product ids are the lowercased bundle id plus a suffix and must match the store's ids.
-        // The rows built here replace those filled by an earlier price pass, while isInit keeps
-        // the prices from being filled again.
+        // The rows built here replace those filled by an earlier price pass, so prices are filled
+        // again.
         ShowItem(BuildSettings.instance.BundleIdentifier.ToLower() + ".ship1", "关闭广告", Localization.Get("shop-membership1"), "25元", Localization.Format("shop-memberdes", 25));
         ShowItem(BuildSettings.instance.BundleIdentifier.ToLower() + ".gold6", "task_rmb_icon", Localization.Format("shop-gold", 6480), "648元", Localization.Format("shop-free-gold", 6480));
         ShowItem(BuildSettings.instance.BundleIdentifier.ToLower() + ".gold5", "task_rmb_icon", Localization.Format("shop-gold", 3280), "328元", Localization.Format("shop-free-gold", 3280));
@@ -74,6 +74,7 @@ public class Shop : MonoBehaviour {
         ShowItem(BuildSettings.instance.BundleIdentifier.ToLower() + ".gold", "task_rmb_icon", Localization.Format("shop-gold", 60), "6元", Localization.Format("shop-free-gold", 60));
         grid.GetComponent<UIGrid>().Reposition();
         grid.GetComponent<UIScrollView>().ResetPosition();
+        isInit = false;
     }
 
     void ShowItem(string id, string iconname, string itemname, string price, string description = "") {

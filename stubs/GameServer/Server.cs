@@ -149,8 +149,8 @@ namespace GameServer
         static string Fire(Dictionary<string, string> q)
         {
             var c = JObject.Parse(File.ReadAllText(Path.Combine(dir, "config.json")));
-            var msg = c["msg"] as JObject;
-            if (msg != null) c["msg"] = msg[q.GetValueOrDefault("lang") ?? ""] ?? msg["English"];
+            foreach (var p in c.Properties())
+                if (p.Value is JObject v && v["English"] != null) p.Value = v[q.GetValueOrDefault("lang") ?? ""] ?? v["English"];
             if (c["ad"] is JObject) c["ad"] = c["ad"].ToString(Formatting.None);
             var now = DateTimeOffset.Now;
             c["servertime"] = (int)now.ToUnixTimeSeconds();

@@ -1,4 +1,4 @@
-// Stand-in for the app store SDK behind PurchaseBridge: prices from a small catalogue; purchases answer unpaid unless a test pays the next one. Callbacks come at once, inside the call.
+// Stand-in for the app store SDK behind PurchaseBridge: prices from a small catalogue; purchases answer unpaid unless a test pays the next one. Answers come a moment later, as a real store's do.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,13 +12,30 @@ namespace AppStore
         public string currencyCode;
     }
 
+    class Answer : MonoBehaviour
+    {
+        public Action call;
+
+        System.Collections.IEnumerator Start()
+        {
+            yield return new WaitForSeconds(0.5f);
+            call();
+            Destroy(gameObject);
+        }
+    }
+
     public static class Store
     {
         static readonly Dictionary<string, decimal> catalogue = new Dictionary<string, decimal>
         {
-            { "gold", 6 }, { "gold2", 30 }, { "gold3", 98 }, { "gold4", 198 }, { "gold5", 328 }, { "gold6", 648 }, { "ship1", 25 }
+            { "gold", 6.00m }, { "gold2", 30.00m }, { "gold3", 98.00m }, { "gold4", 198.00m }, { "gold5", 328.00m }, { "gold6", 648.00m }, { "ship1", 25.00m }
         };
         static string nextReceipt;
+
+        static void Later(Action call)
+        {
+            new GameObject("StoreAnswer").AddComponent<Answer>().call = call;
+        }
 
         static bool Price(string productId, out decimal price)
         {
@@ -32,7 +49,7 @@ namespace AppStore
             foreach (string id in productIds)
                 if (Price(id, out price)) list.Add(new StoreProduct { productId = id, price = price, currencyCode = "CNY" });
             Debug.Log("Store: " + list.Count + " of " + productIds.Length + " products found");
-            onLoaded(list);
+            Later(() => onLoaded(list));
         }
 
         public static void Purchase(string productId, Action<bool, string> onDone)
@@ -40,9 +57,9 @@ namespace AppStore
             decimal price;
             string receipt = nextReceipt;
             nextReceipt = null;
-            if (!Price(productId, out price)) { Debug.Log("Store: unknown product " + productId); onDone(false, "unknown product"); }
-            else if (receipt == null) { Debug.Log("Store: buy " + productId + " " + price + " CNY: payment not set up"); onDone(false, "payment not set up"); }
-            else { Debug.Log("Store: buy " + productId + " " + price + " CNY: paid"); onDone(true, receipt); }
+            string answer = !Price(productId, out price) ? "unknown product" : receipt == null ? "payment not set up" : null;
+            Debug.Log("Store: buy " + productId + " " + price + " CNY: " + (answer ?? "paid"));
+            Later(() => onDone(answer == null, answer ?? receipt));
         }
 
         public static void PayNextPurchaseForTest(string receipt)

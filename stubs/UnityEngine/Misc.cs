@@ -222,7 +222,7 @@ namespace UnityEngine
 			Drawn d = new Drawn { caption = caption ?? "", rect = new Rect(r.x + origin.x, r.y + origin.y, r.width, r.height), window = window, order = drawing.Count };
 			drawing.Add(d);
 			if (frameCaption != null && frameCaption == d.caption) { frameCaption = null; return true; }
-			if (frameTarget != null && frameTarget.caption == d.caption && frameTarget.rect == d.rect) { frameTarget = null; return true; }
+			if (frameTarget != null && frameTarget.caption == d.caption && frameTarget.window == d.window && frameTarget.order == d.order) { frameTarget = null; return true; }
 			return false;
 		}
 		public static bool Button(Rect r, string text) => Record(r, text);
@@ -269,7 +269,8 @@ namespace UnityEngine
 		public static List<string> played = new List<string>();
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
+		float vol = 1f;
+		public float volume { get => vol; set => vol = Mathf.Clamp01(value); }
 		bool playing;
 		float startedAt;
 		public bool isPlaying => playing && (loop || clip != null && Time.unscaledTime < startedAt + clip.length);
