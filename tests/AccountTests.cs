@@ -8,13 +8,6 @@ using Xunit;
 // J3, J4, J12, J13: accounts, lobby, charge, rename and settings.
 public class AccountTests
 {
-    static Play Online(string name)
-    {
-        var play = new Play();
-        play.Do("click multi_btn", "type input_txt " + name, "click login_btn", "wait 1");
-        return play;
-    }
-
     static string Section(string screen, string page) => Regex.Match(screen, "== " + page + "\n(  .*\n)*").Value;
 
     [Fact]
@@ -41,7 +34,7 @@ public class AccountTests
 
     static void Lobby()
     {
-        var play = Online("Captain");
+        var play = Play.Online("Captain");
         Assert.Contains("== CheckInWin", play.Screen());
         play.Do("click btn_checkIn", "frames 1");
         Assert.Equal(110, GameData.user.gold);
@@ -71,7 +64,7 @@ public class AccountTests
 
     static void Charge()
     {
-        var play = Online("Banker");
+        var play = Play.Online("Banker");
         play.Do("click gold_box", "wait 1", "click btn_charge1", "wait 1");
         Assert.Equal(10, GameData.user.crystal);
         Assert.Equal(200, GameData.user.gold);
@@ -173,7 +166,7 @@ public class AccountTests
 
     static void Refusal()
     {
-        var play = Online("Spender");
+        var play = Play.Online("Spender");
         string id = GameData.user.id;
         play.Do("remote api morale id=" + id + " targetId=" + id + " num=100");
         string error = null;
@@ -204,7 +197,7 @@ public class AccountTests
         Assert.False(ok("a@b.c"));
         Assert.False(ok("a b@c.com"));
 
-        var play = Online("Binder");
+        var play = Play.Online("Binder");
         play.Do("click leaveLobby_btn", "wait 1", "click score_btn", "wait 1", "click bing_btn", "wait 1", "type email bad-address", "click BindWin/btn");
         Assert.Contains("info_txt: " + Localization.Get("email-error"), play.Screen());
         play.Do("type email binder@example.com", "click BindWin/btn", "wait 1");

@@ -23,8 +23,8 @@ public class FriendTests
 
     public static Play Online()
     {
-        var p = new Play();
-        p.Do("click multi_btn", "wait 1", "type input_txt Tester", "click login_btn", "wait 2", "click btn_checkIn", "wait 1");
+        var p = Play.Online("Tester");
+        p.Do("click btn_checkIn", "wait 1");
         return p;
     }
 

@@ -11,8 +11,7 @@ public class OnlineTests
 
     static Play Lobby()
     {
-        var p = new Play();
-        p.Do("click multi_btn", "wait 1", "type input_txt Alice", "click login_btn", "wait 2");
+        var p = Play.Online("Alice");
         Assert.Contains("== LobbyPage", p.Screen());
         return p;
     }

@@ -13,6 +13,14 @@ public class Play
         session = new Session(output);
     }
 
+    // Logs in from the title with a new account named NAME and reaches the lobby.
+    public static Play Online(string name)
+    {
+        var play = new Play();
+        play.Do("click multi_btn", "wait 1", "type input_txt " + name, "click login_btn", "wait 2");
+        return play;
+    }
+
     public string Do(params string[] commands)
     {
         int from = output.GetStringBuilder().Length;

@@ -238,8 +238,7 @@ public class StartTests
 
     static void Chats()
     {
-        var play = new Play();
-        play.Do("click multi_btn", "type input_txt Alice", "click login_btn", "wait 2");
+        var play = Play.Online("Alice");
         string friend = "000000000000000000000001";
         global::Chat.Connect(friend);
         string o = play.Do("frames 8");

@@ -196,7 +196,8 @@ public static class PhotonNetwork
 
     public static void DestroyAll()
     {
-        foreach (GameObject go in instantiated) UnityEngine.Object.Destroy(go);
+        // Gone for the rest of this frame too, as objects already cleaned up.
+        foreach (GameObject go in instantiated) { go.SetActive(false); UnityEngine.Object.Destroy(go); }
         instantiated.Clear();
     }
 
