@@ -40,6 +40,13 @@ public static class Scene
         return go;
     }
 
+    // A caption that shows its key's text in the language of the moment, as the scene's localized labels do.
+    static GameObject Caption(GameObject button, string key)
+    {
+        button.GetComponentInChildren<UILabel>(true).gameObject.AddComponent<LocalizedCaption>().key = key;
+        return button;
+    }
+
     static UIInput Field(string name, Transform parent)
     {
         GameObject go = Obj(name, parent);
@@ -223,8 +230,8 @@ public static class Scene
         // Lobby
         GameObject lpGo = Page("LobbyPage", typeof(Lobby));
         Lobby lobby = lpGo.GetComponent<Lobby>();
-        Bind(Button("free_btn", lpGo.transform, Localization.Get("btn-free")), lobby, "FreeBattle");
-        Bind(Button("private_btn", lpGo.transform, Localization.Get("btn-private")), lobby, "PrivateBattle");
+        Bind(Caption(Button("free_btn", lpGo.transform), "btn-free"), lobby, "FreeBattle");
+        Bind(Caption(Button("private_btn", lpGo.transform), "btn-private"), lobby, "PrivateBattle");
         Bind(Button("single_btn", lpGo.transform), lobby, "SingleBattle");
         Bind(Button("friend_btn", lpGo.transform), fl, "FriendWin");
         Comp<PlayerBoard>("PlayerBoard", lpGo.transform);
@@ -266,7 +273,7 @@ public static class Scene
         Transform btnz = Obj("btnz", I).transform;
         ig.btnz = units.Where(u => u.id < units.Length - 1).OrderBy(u => u.id).Select(u =>
         {
-            GameObject b = Button("unit" + u.id, btnz, Localization.Get(u.name));
+            GameObject b = Caption(Button("unit" + u.id, btnz), u.name);
             b.GetComponent<UISprite>().spriteName = u.name;
             b.transform.localPosition = new Vector3(-525 + 70 * u.id, -280, 0);
             return b;
@@ -362,5 +369,15 @@ public static class Scene
         // BuildSettings wakes before AdBridge, which reads its ids; Loading wakes once so Loading.Show works, then hides.
         foreach (GameObject r in new[] { bsGo, adGo, cloudGo, skyGo, bnGo, chatGo, dfeGo, groundGo, camGo, uiRoot }) r.SetActive(true);
         loading.SetActive(false);
+    }
+}
+
+public class LocalizedCaption : MonoBehaviour
+{
+    public string key;
+
+    void OnEnable()
+    {
+        GetComponent<UILabel>().text = Localization.Get(key);
     }
 }
