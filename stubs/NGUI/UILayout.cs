@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 
 	// Lays the active children out in one column, cellHeight apart.
@@ -43,7 +42,6 @@ public class UIRoot : MonoBehaviour
 {
 	public static List<UIRoot> list = new List<UIRoot>();
 	public int manualWidth = 1136;
-	public int manualHeight = 640;
 
 	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }

@@ -33,13 +33,11 @@ public static class PhotonNetwork
     }
 
     public static bool connected { get { return offline || online; } }
-    public static bool connectedAndReady { get { return connected; } }
     public static bool insideLobby { get { return lobby; } }
     public static bool inRoom { get { return room != null; } }
     public static PhotonPlayer masterClient { get { return room == null ? null : PhotonPlayer.Find(room.masterId); } }
     public static bool isMasterClient { get { return offline || room != null && room.masterId == player.ID; } }
     public static PhotonPlayer[] playerList { get { return room == null ? new[] { player } : room.players.ToArray(); } }
-    public static PhotonPlayer[] otherPlayers { get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => p != player).ToArray(); } }
     public static string playerName { get { return player.name; } set { player.name = value; } }
     public static int countOfRooms { get { return online ? PhotonServer.rooms.Count : 0; } }
     public static int countOfPlayers { get { return online ? PhotonServer.rooms.Sum(r => r.playerCount) + (room == null ? 1 : 0) : 0; } }

@@ -137,7 +137,6 @@ public class TypedLobby
 
     public TypedLobby() { name = string.Empty; }
     public TypedLobby(string name, LobbyType type) { this.name = name; this.type = type; }
-    public bool IsDefault { get { return string.IsNullOrEmpty(name); } }
 }
 
 public class PhotonView : Photon.MonoBehaviour
@@ -149,7 +148,6 @@ public class PhotonView : Photon.MonoBehaviour
     public object[] instantiationData;
 
     public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
-    public bool isSceneView { get { return ownerId == 0; } }
     public bool isMine { get { return ownerId == 0 ? PhotonNetwork.isMasterClient : ownerId == PhotonNetwork.player.ID; } }
 
     // Nobody else runs here: RPCs to others go nowhere; to all (or to the master, when that is us) run at once.
@@ -168,7 +166,6 @@ public class PhotonStream
     readonly List<object> data;
     int next;
     public readonly bool isWriting;
-    public bool isReading { get { return !isWriting; } }
     public int Count { get { return data.Count; } }
 
     public PhotonStream(bool write, object[] incomingData)

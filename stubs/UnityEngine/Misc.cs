@@ -44,11 +44,8 @@ namespace UnityEngine
 		public static float GetFloat(string key, float def = 0f) => Get(key, def);
 		public static void SetString(string key, string v) { prefs[key] = v; }
 		public static void SetInt(string key, int v) { prefs[key] = v; }
-		public static void SetFloat(string key, float v) { prefs[key] = v; }
 		public static bool HasKey(string key) => prefs.ContainsKey(key);
-		public static void DeleteKey(string key) { prefs.Remove(key); }
 		public static void DeleteAll() { prefs.Clear(); }
-		public static void Save() { }
 	}
 
 	public static partial class Debug
@@ -74,7 +71,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition { get; private set; }
-		public static int touchCount => 0;
 		public static bool GetKey(KeyCode k) => held.Contains(k);
 		public static bool GetKeyDown(KeyCode k) => down.Contains(k);
 		public static bool GetKeyUp(KeyCode k) => up.Contains(k);
@@ -284,9 +280,7 @@ namespace UnityEngine
 
 	public partial class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f, depth;
-		public int cullingMask = -1;
 		public static Camera main
 		{
 			get
@@ -300,11 +294,6 @@ namespace UnityEngine
 		{
 			Vector3 c = transform.position;
 			return new Vector3(c.x + (p.x - Screen.width / 2f) * Unit, c.y + (p.y - Screen.height / 2f) * Unit, c.z + p.z);
-		}
-		public Vector3 WorldToScreenPoint(Vector3 w)
-		{
-			Vector3 c = transform.position;
-			return new Vector3((w.x - c.x) / Unit + Screen.width / 2f, (w.y - c.y) / Unit + Screen.height / 2f, w.z - c.z);
 		}
 		public Ray ScreenPointToRay(Vector3 p) { Vector3 o = ScreenToWorldPoint(new Vector3(p.x, p.y, 0)); return new Ray(o, Vector3.forward); }
 	}

@@ -27,7 +27,6 @@ namespace UnityEngine
 			get => this is Component c ? c.go.objName : objName;
 			set { if (this is Component c) c.go.objName = value; else objName = value; }
 		}
-		public int GetInstanceID() => id;
 		internal Object Copy() { Object o = (Object)MemberwiseClone(); o.id = ++lastId; return o; }
 		static bool Alive(Object o) => (object)o != null && !o.destroyed;
 		public static implicit operator bool(Object o) => Alive(o);
@@ -177,10 +176,7 @@ namespace UnityEngine
 		public void StopCoroutine(string method) { EngineHost.Stop(this, c => c.method == method); }
 		public void StopCoroutine(IEnumerator routine) { EngineHost.Stop(this, c => c.root == routine); }
 		public void StopCoroutine(Coroutine routine) { EngineHost.Stop(this, c => c == routine); }
-		public void StopAllCoroutines() { EngineHost.Stop(this, c => true); }
 		public void Invoke(string method, float time) { EngineHost.invokes.Add(new EngineHost.Call { owner = this, method = method, due = Time.time + time }); }
-		public void CancelInvoke(string method = null) { EngineHost.invokes.RemoveAll(c => c.owner == this && (method == null || c.method == method)); }
-		public bool IsInvoking(string method = null) => EngineHost.invokes.Any(c => c.owner == this && (method == null || c.method == method));
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -218,8 +214,6 @@ namespace UnityEngine
 			up.children.Remove(this);
 			up.children.Insert(Mathf.Clamp(i, 0, up.children.Count), this);
 		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public Transform Find(string path)
 		{
 			Transform t = this;
@@ -227,7 +221,6 @@ namespace UnityEngine
 				if ((t = t.children.FirstOrDefault(c => c.name == n)) == null) return null;
 			return t;
 		}
-		public bool IsChildOf(Transform p) => this == p || up != null && up.IsChildOf(p);
 		public void Translate(Vector3 v) { position += v; }
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 	}

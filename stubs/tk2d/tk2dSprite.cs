@@ -10,7 +10,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	// The sprite collection's names, in id order, as the host fills them.
 	public List<string> spriteNames = new List<string>();
 
-	public void SetSprite(int newSpriteId) { spriteId = newSpriteId; }
 
 	public int GetSpriteIdByName(string name) { return spriteNames.IndexOf(name); }
 }

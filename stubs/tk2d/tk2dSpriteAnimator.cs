@@ -21,7 +21,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	float mElapsed;
 	bool mEventDone;
 
-	public tk2dSpriteAnimationClip CurrentClip { get { return mClip; } }
 
 	public bool IsPlaying(string name) { return mClip != null && mClip.name == name; }
 
