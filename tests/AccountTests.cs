@@ -83,7 +83,7 @@ public class AccountTests
     static void Settings()
     {
         var play = new Play();
-        string id = Regex.Match(play.Do("remote api login"), "\"id\":\"(\\d+)\"").Groups[1].Value;
+        string id = play.Account();
         play.Do("remote api update_country id=" + id + " name=Scout country=US", "remote api bind_account id=" + id + " email=scout@example.com password=secret");
         play.Do("click score_btn", "wait 1");
         Assert.Contains("account_txt: " + Localization.Get("account"), play.Screen());

@@ -30,7 +30,7 @@ public class FriendTests
 
     static string Account(Play p, string name)
     {
-        string id = Regex.Match(p.Do("remote api login"), "\"id\":\"(\\d+)\"").Groups[1].Value;
+        string id = p.Account();
         p.Do("remote api update_country id=" + id + " name=" + name);
         return id;
     }

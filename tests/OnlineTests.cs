@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -15,9 +14,6 @@ public class OnlineTests
         Assert.Contains("== LobbyPage", p.Screen());
         return p;
     }
-
-    // A real server account for a remote player.
-    static string Account(Play p) => Regex.Match(p.Do("remote api login"), "\"id\":\"(\\d+)\"").Groups[1].Value;
 
     // Frames until the screen shows the text (server answers come in real time).
     static string Until(Play p, string text)
@@ -48,7 +44,7 @@ public class OnlineTests
     {
         var p = Lobby();
         UnityEngine.Random.InitState(1); // this match ends in a loss; ResultOnline has the win
-        string bob = Account(p);
+        string bob = p.Account();
         p.Do("click free_btn", "click game1v1_btn", "wait 0.5");
         Assert.Contains("list_players| Alice (Lv.1) - Player", p.Screen());
         p.Do("remote join " + bob + " Bob 3", "wait 1");
@@ -93,7 +89,7 @@ public class OnlineTests
     static void InGame()
     {
         var p = Lobby();
-        string bob = Account(p);
+        string bob = p.Account();
         Match(p, "game1v1_btn", bob + " Bob");
         p.Do("click emoji3", "click chat", "type IngamePage/input hello all", "submit IngamePage/input", "frames 2");
         Assert.Contains("MsgEmoji: stamp3", p.Screen());
@@ -118,7 +114,7 @@ public class OnlineTests
     static void ResultOnline()
     {
         var p = Lobby();
-        string bob = Account(p);
+        string bob = p.Account();
         Match(p, "game2v2_btn", bob + " Bob", "c Carl", "d Dan");
         DFE.instance.playerSyncData2.boss.die();
         DFE.instance.playerSyncData4.boss.die();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 
 // A player at the host: typed commands in, the host's output and screen back.
 public class Play
@@ -19,6 +20,12 @@ public class Play
         var play = new Play();
         play.Do("click multi_btn", "wait 1", "type input_txt " + name, "click login_btn", "wait 2");
         return play;
+    }
+
+    // A new server account made by another player; its id.
+    public string Account()
+    {
+        return Regex.Match(Do("remote api login"), "\"id\":\"(\\d+)\"").Groups[1].Value;
     }
 
     public string Do(params string[] commands)
