@@ -207,6 +207,7 @@ public static class Scene
         FriendList fl = flGo.AddComponent<FriendList>();
         fl.friendItem = Comp<FriendListItem>("friendItem", flGo.transform, false);
         Wire(fl);
+        Caption(fl.edit_btn, "btn-edit");
 
         // Title
         GameObject spGo = Obj("StartPage", H, false);

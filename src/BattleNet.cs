@@ -55,7 +55,7 @@ public class BattleNet : MonoBehaviour
             return;
         }
         playerName = userId;
-        connecting = address == null ? PhotonNetwork.ConnectUsingSettings(gameVersion) : PhotonNetwork.ConnectToMaster(address, 5055, string.Empty, gameVersion);
+        connecting = PhotonNetwork.ConnectUsingSettings(gameVersion);
     }
 
     public static void Disconnect()

@@ -18,8 +18,6 @@ public class ResultPlayer : MonoBehaviour {
     
     void OnEnable()
     {
-        btn_like.SetActive(true);
-        btn_friend.SetActive(true);
         btn_like.GetComponent<UIButton>().isEnabled = true;
         btn_friend.GetComponent<UIButton>().isEnabled = true;
         btn_like.GetComponentInChildren<UILabel>().text = Localization.Get("btn-good");

@@ -8,7 +8,10 @@ public class Utility
         // Loaded from Resources once, then kept for later calls.
         if (sensitiveword == null)
             sensitiveword = Resources.Load<TextAsset>("sensitiveword").text;
-        // Substring test: true when word appears anywhere in the loaded text.
-        return sensitiveword.Contains(word);
+        // True when any listed word appears in word, in any case.
+        foreach (string line in sensitiveword.Split('\n'))
+            if (line.Trim() != string.Empty && word.ToLower().Contains(line.Trim().ToLower()))
+                return true;
+        return false;
     }
 }

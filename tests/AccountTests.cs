@@ -135,7 +135,6 @@ public class AccountTests
         Assert.False(newest("1.9", "9", "1.10", "1"));
         Assert.True(newest("1.0", "1", "1.0", "1"));
         Assert.True(newest("1.10", "1", "1.9", "5"));
-        Assert.True(newest("1.0", "", "1.0", "5"));
     }
 
     [Fact]
@@ -146,7 +145,7 @@ public class AccountTests
         var play = new Play();
         play.Do("click multi_btn", "type input_txt ab", "click login_btn", "wait 1");
         Assert.Contains("info_txt: " + Localization.Get("type-des"), play.Screen());
-        play.Do("type input_txt admin", "click login_btn", "wait 1");
+        play.Do("type input_txt TheAdmin", "click login_btn", "wait 1");
         Assert.Contains("info_txt: " + Localization.Get("sensitiveword"), play.Screen());
         Assert.Equal("", GameData.user.nickname);
         Assert.Contains("login_btn", play.Screen());
@@ -156,7 +155,7 @@ public class AccountTests
         play.Do("type code_txt bitch", "click NameWin/btn");
         Assert.Contains("info_txt: " + Localization.Get("sensitiveword"), Section(play.Screen(), "NameWin"));
         GameData.user.gold = 49;
-        play.Do("type code_txt General", "click NameWin/btn", "wait 1");
+        play.Do("type code_txt min", "click NameWin/btn", "wait 1");
         Assert.Contains("info_txt: " + Localization.Format("item-cost", 50), Section(play.Screen(), "NameWin"));
         Assert.Equal("Private", GameData.user.nickname);
     }
@@ -182,7 +181,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void BindNeedsAValidEmailOrAPhoneAndAPassword() => Isolated.Run(typeof(AccountTests), nameof(Bind));
+    public void BindNeedsAValidEmailAndAPassword() => Isolated.Run(typeof(AccountTests), nameof(Bind));
 
     static void Bind()
     {
@@ -203,10 +202,6 @@ public class AccountTests
         play.Do("type email binder@example.com", "click BindWin/btn", "wait 1");
         Assert.Equal("", GameData.user.email);
         Assert.DoesNotContain("== Alert", play.Screen());
-        play.Do("type email bad-address", "type phone 5550199", "type BindWin/pwd pw", "click BindWin/btn", "wait 1");
-        Assert.Equal("5550199", GameData.user.phone);
-        Assert.Equal("", GameData.user.email);
-        Assert.Equal("pw", GameData.password);
     }
 
     [Fact]

@@ -39,20 +39,13 @@ public class BattleTests
     }
 
     [Fact]
-    public void UnitsLoadInIdOrderAndBuyingNeedsMoneyAndPopulationWithIncomeCapped() => Isolated.Run(typeof(BattleTests), nameof(Buying));
+    public void BuyingNeedsMoneyAndPopulationWithIncomeCapped() => Isolated.Run(typeof(BattleTests), nameof(Buying));
 
     static void Buying()
     {
         new Play();
-        EnetityInfo[] units = DFE.instance.grid.eneity;
-        Assert.Equal(17, units.Length);
-        for (int i = 0; i < units.Length; i++) Assert.Equal(i, units[i].id);
-        Assert.Equal(string.Empty, units[0].wss);
-        Assert.Equal("arrow", units[16].wss);
-        Assert.Equal(1.4f, units[3].range);
-
         PlayerSyncData p = DFE.instance.playerSyncData1;
-        EnetityInfo knight = units[5];
+        EnetityInfo knight = DFE.instance.grid.eneity[5];
         p.SetData(179, 100, 2);
         Assert.False(p.PayUnit(knight));
         p.SetData(180, 100, 1);

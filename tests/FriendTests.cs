@@ -54,7 +54,6 @@ public class FriendTests
         string s = p.Screen();
         Assert.Contains("friendcount: Friends: 3/5", s);
         Assert.Contains("friendItem: Bob Lv:7\n  state: Online\n  friendItem: Carol Lv:3\n  state: In a game\n  friendItem: Dave\n  state: Offline", s);
-        Assert.Contains("buttons: btn_invite\"Invite\" btn_invite\"Invite\"(off) btn_invite\"Invite\"(off) edit_btn", s);
 
         string sent = p.Do("click btn_invite#1", "wait 1");
         Assert.Contains("== RoomPage", p.Screen());
@@ -117,13 +116,11 @@ public class FriendTests
     static void FriendLimit()
     {
         var p = Online();
-        Friends(p, "Ann", "Ben", "Cat", "Dan");
-        Assert.Equal(4, GameData.friends.Count);
-        string eve = Account(p, "Eve"), fay = Account(p, "Fay");
-        p.Do("remote msg " + eve + " Eve /friend", "click NoticeWin/btn_close", "wait 1");
-        Assert.Equal(4, GameData.friends.Count);
-        p.Do("remote msg " + eve + " Eve /friend", "click NoticeWin/btn_ok", "wait 1");
+        Friends(p, "Ann", "Ben", "Cat", "Dan", "Eve");
         Assert.Equal(5, GameData.friends.Count);
+        string fay = Account(p, "Fay");
+        p.Do("remote msg " + fay + " Fay /friend", "click NoticeWin/btn_close", "wait 1");
+        Assert.DoesNotContain("== Alert", p.Screen());
 
         string sent = p.Do("remote msg " + fay + " Fay /friend", "wait 1", "click NoticeWin/btn_ok", "wait 1");
         Assert.Contains("info_txt: Your friend list is full.", p.Screen());

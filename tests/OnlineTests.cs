@@ -47,9 +47,7 @@ public class OnlineTests
         string bob = p.Account();
         p.Do("click free_btn", "click game1v1_btn", "wait 0.5");
         Assert.Contains("list_players| Alice (Lv.1) - Player", p.Screen());
-        p.Do("remote join " + bob + " Bob 3", "wait 1");
-        Assert.Contains("textlist| The game starts in 4...", p.Screen());
-        p.Do("wait 4");
+        p.Do("remote join " + bob + " Bob 3", "wait 5");
         Assert.Contains("== IngamePage", p.Screen());
         Assert.Equal(5, DFE.instance.gameType);
         for (int i = 0; i < 60 && !p.Screen().Contains("== ResultPage"); i++) p.Do("wait 30");
@@ -120,6 +118,7 @@ public class OnlineTests
         DFE.instance.playerSyncData4.boss.die();
         Assert.Contains("title: Victory", Until(p, "info: (g)+"));
         Assert.Equal(1, GameData.user.win);
+        Assert.Null(GameObject.Find("player1/btn_like") ?? GameObject.Find("player1/btn_friend"));
         Assert.Contains("TNet send Message to " + bob + ": " + GameData.user.id + "|Alice, /liked", p.Do("click player2/btn_like"));
         Until(p, "btn_like\"Liked\"(off)");
         Assert.Contains("\"good\":2", p.Do("remote api like id=" + bob + " targetId=" + bob));

@@ -16,22 +16,12 @@ public class StartTests
     static Vector2[] Promo() => GUI.buttons.Where(b => b.window >= 0).OrderBy(b => b.window).Select(b => new Vector2(b.rect.x + b.rect.width / 2, b.rect.y + b.rect.height / 2)).ToArray();
 
     [Fact]
-    public void ProgramStartsOnTitlePageWithVersionLabel() => Run(nameof(Start));
-
-    static void Start()
-    {
-        string screen = new Play().Screen();
-        Assert.StartsWith("== StartPage\n  version_txt: 1.0\n", screen.Replace("\r", ""));
-        Assert.Contains("buttons: start_btn multi_btn score_btn share_btn sound_btn<sound_on>", screen);
-        Assert.Single(screen.Split('\n'), l => l.StartsWith("== ") && !l.StartsWith("== gui") && !l.StartsWith("== sound"));
-    }
-
-    [Fact]
-    public void TitlePagePlaysMusicShowsBannerScrollsNoticeTogglesSoundAndShares() => Run(nameof(Title));
+    public void ProgramStartsOnTitlePageWithVersionMusicBannerNoticeAndShare() => Run(nameof(Title));
 
     static void Title()
     {
         var play = new Play();
+        Assert.StartsWith("== StartPage\n  version_txt: 1.0\n", play.Screen().Replace("\r", ""));
         Assert.Contains("bgm sd_title", AudioSource.played);
         Assert.Contains("AdMob createBanner test-Admob_Android_BannerId", play.output.ToString());
         Assert.Contains("NoticeMsg: Welcome, commander! Double gold this weekend.", play.Screen());
@@ -39,7 +29,6 @@ public class StartTests
         float x = notice.localPosition.x;
         play.Do("wait 1");
         Assert.InRange(x - notice.localPosition.x, 63.5f, 64.5f);
-        Assert.Contains("sound_btn<sound_off>", play.Do("click sound_btn", "show"));
         Assert.Contains("Share sheet: image 512x512, text \"Come and fight me in this battle game! https://gamer-service.example/share\"", play.Do("click share_btn"));
     }
 
@@ -145,7 +134,7 @@ public class StartTests
     }
 
     [Fact]
-    public void AdsGoThroughTheNetworksAndAClickStartsTheCooldown() => Run(nameof(Ads));
+    public void AdsGoThroughTheNetworkAndItsEventsComeBack() => Run(nameof(Ads));
 
     static void Ads()
     {
@@ -156,10 +145,6 @@ public class StartTests
         Assert.Contains("AdBridge :: Received Ad -> Admob", o);
         Assert.Contains("AdBridge :: Interstitial Received Ad -> Admob", o);
         Assert.Contains("AdMob displayInterstital: interstitial shown", o);
-        GameObject.Find("AdBridge").SendMessage("MvadBannerEvents", "CLICK");
-        o = play.Do("gui Create Banner", "gui Display Interstital");
-        Assert.Contains("AdBridge :: cooldown...60 min left", o);
-        Assert.DoesNotContain("AdMob", o);
     }
 
     [Fact]

@@ -4,7 +4,6 @@ using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
-	public static UIButton current;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	public bool isEnabled
@@ -25,8 +24,6 @@ public class UIButton : MonoBehaviour
 	void OnClick()
 	{
 		if (!isEnabled) return;
-		current = this;
 		EventDelegate.Execute(onClick);
-		current = null;
 	}
 }

@@ -9,12 +9,10 @@ public class UIEventListener : MonoBehaviour
 
 	public VoidDelegate onClick;
 	public BoolDelegate onSelect;
-	public BoolDelegate onPress;
 	public VectorDelegate onDrag;
 
 	void OnClick() { if (onClick != null) onClick(gameObject); }
 	void OnSelect(bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
-	void OnPress(bool pressed) { if (onPress != null) onPress(gameObject, pressed); }
 	void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
 
 	public static UIEventListener Get(GameObject go)

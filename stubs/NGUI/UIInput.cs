@@ -5,7 +5,6 @@ using UnityEngine;
 public class UIInput : MonoBehaviour
 {
 	public static UIInput selection;
-	public static UIInput current;
 	public UILabel label;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	[SerializeField] string mValue = string.Empty;
@@ -36,8 +35,6 @@ public class UIInput : MonoBehaviour
 
 	public void Submit()
 	{
-		current = this;
 		EventDelegate.Execute(onSubmit);
-		current = null;
 	}
 }

@@ -6,7 +6,6 @@ public abstract class UITweener : MonoBehaviour
 {
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 
-	public static UITweener current;
 	public Method method = Method.Linear;
 	public float delay;
 	public float duration = 1f;
@@ -34,10 +33,7 @@ public abstract class UITweener : MonoBehaviour
 		enabled = false;
 		List<EventDelegate> done = new List<EventDelegate>(onFinished);
 		onFinished.Clear();
-		UITweener before = current;
-		current = this;
 		EventDelegate.Execute(done);
-		current = before;
 	}
 
 	public void SetOnFinished(EventDelegate.Callback del)
@@ -64,34 +60,36 @@ public abstract class UITweener : MonoBehaviour
 	}
 }
 
-public class TweenPosition : UITweener
+// TweenPosition and TweenScale: a vector of the transform, from its value at Begin to the target.
+public abstract class TweenVector : UITweener
 {
 	public Vector3 from, to;
 
-	protected override void OnUpdate(float f) { transform.localPosition = Vector3.Lerp(from, to, f); }
+	protected abstract Vector3 value { get; set; }
 
-	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
+	protected override void OnUpdate(float f) { value = Vector3.Lerp(from, to, f); }
+
+	protected static T Begin<T>(GameObject go, float duration, Vector3 target) where T : TweenVector
 	{
-		TweenPosition t = Begin<TweenPosition>(go, duration);
-		t.from = go.transform.localPosition;
-		t.to = pos;
+		T t = Begin<T>(go, duration);
+		t.from = t.value;
+		t.to = target;
 		return t;
 	}
 }
 
-public class TweenScale : UITweener
+public class TweenPosition : TweenVector
 {
-	public Vector3 from, to;
+	protected override Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
-	protected override void OnUpdate(float f) { transform.localScale = Vector3.Lerp(from, to, f); }
+	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin<TweenPosition>(go, duration, pos); }
+}
 
-	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-	{
-		TweenScale t = Begin<TweenScale>(go, duration);
-		t.from = go.transform.localScale;
-		t.to = scale;
-		return t;
-	}
+public class TweenScale : TweenVector
+{
+	protected override Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
+
+	public static TweenScale Begin(GameObject go, float duration, Vector3 scale) { return Begin<TweenScale>(go, duration, scale); }
 }
 
 // Fades the object's UIWidget, or else its UIPanel.

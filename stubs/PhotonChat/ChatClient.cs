@@ -36,7 +36,6 @@ namespace ExitGames.Client.Photon.Chat
     {
         static readonly List<ChatClient> online = new List<ChatClient>();
         static readonly Dictionary<string, List<KeyValuePair<string, object>>> history = new Dictionary<string, List<KeyValuePair<string, object>>>();
-        public static readonly List<string> privateMessages = new List<string>();
 
         readonly IChatClientListener listener;
         readonly Queue<Action> pending = new Queue<Action>();
@@ -135,10 +134,7 @@ namespace ExitGames.Client.Photon.Chat
             foreach (ChatClient c in online.Where(c => c.UserId == target))
                 c.pending.Enqueue(() => c.listener.OnPrivateMessage(from, message, channel));
             if (target != from)
-            {
-                privateMessages.Add(from + " -> " + target + ": " + message);
                 UnityEngine.Debug.Log("Chat: private message " + from + " -> " + target + ": " + message);
-            }
             return true;
         }
 

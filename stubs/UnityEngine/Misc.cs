@@ -31,7 +31,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = Env("UNITY_PLATFORM", RuntimePlatform.LinuxPlayer);
 		public static SystemLanguage systemLanguage { get; set; } = Env("UNITY_LANGUAGE", SystemLanguage.English);
 		public static bool isEditor => false;
-		public static string version { get; set; } = "1.0";
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 	}
 
@@ -53,17 +52,13 @@ namespace UnityEngine
 		public static bool isDebugBuild => false;
 		static string S(object m) => m == null ? "Null" : m.ToString();
 		public static void Log(object m) { Console.WriteLine(S(m)); }
-		public static void Log(object m, Object context) { Log(m); }
 		public static void LogWarning(object m) { Console.WriteLine("Warning: " + S(m)); }
-		public static void LogWarning(object m, Object context) { LogWarning(m); }
 		public static void LogError(object m) { Console.WriteLine("Error: " + S(m)); }
-		public static void LogError(object m, Object context) { LogError(m); }
 		public static void LogException(Exception e)
 		{
 			Console.WriteLine(e.GetType().Name + ": " + e.Message);
 			foreach (string l in (e.StackTrace ?? "").Split('\n')) if (!l.Contains(" System.Reflection.")) Console.WriteLine(l.TrimEnd());
 		}
-		public static void LogException(Exception e, Object context) { LogException(e); }
 	}
 
 	public static partial class Input
@@ -227,7 +222,6 @@ namespace UnityEngine
 		public static bool Button(Rect r, GUIContent content, GUIStyle style) => Record(r, content.text);
 		public static void Box(Rect r, string text) { }
 		public static void Box(Rect r, GUIContent content) { }
-		public static void Label(Rect r, string text) { labelling.Add(text); }
 		public static void DrawTexture(Rect r, Texture image) { }
 		public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { }
 		internal static void AddLabel(string text) { labelling.Add(text); }
@@ -332,13 +326,12 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class AndroidJavaObject : IDisposable
+	public partial class AndroidJavaObject
 	{
 		readonly string cls;
 		public AndroidJavaObject(string className, params object[] args) { cls = className; Console.WriteLine("AndroidJavaObject " + cls + ".<init>"); }
 		public void Call(string method, params object[] args) { Console.WriteLine("AndroidJavaObject " + cls + "." + method); }
 		public T Call<T>(string method, params object[] args) { Call(method, args); return default(T); }
-		public void Dispose() { }
 	}
 }
 

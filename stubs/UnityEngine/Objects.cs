@@ -9,12 +9,6 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute
-	{
-		public Type m_Type0;
-		public RequireComponent(Type t) { m_Type0 = t; }
-	}
 
 	public partial class Object
 	{
@@ -72,12 +66,9 @@ namespace UnityEngine
 			selfActive = value;
 			EngineHost.Sync(this);
 		}
-		public bool CompareTag(string t) => tag == t;
 
 		public Component AddComponent(Type t)
 		{
-			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = EngineHost.Make(this, t);
 			components.Add(c);
 			if (live) EngineHost.Wake(c);
@@ -96,16 +87,9 @@ namespace UnityEngine
 		}
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-				if (t.gameObject.activeInHierarchy && t.gameObject.components.OfType<T>().Any()) return t.gameObject.GetComponent<T>();
-			return default(T);
-		}
 
 		public void SendMessage(string method, SendMessageOptions options) { Send(method, options, false, null); }
 		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Send(method, options, value != null, value); }
-		public void BroadcastMessage(string method, SendMessageOptions options) { foreach (GameObject g in Tree(false).ToList()) g.SendMessage(method, options); }
 		void Send(string method, SendMessageOptions options, bool hasArg, object arg)
 		{
 			bool got = false;
@@ -138,17 +122,14 @@ namespace UnityEngine
 		internal virtual bool on => true;
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
-		public string tag { get => go.tag; set => go.tag = value; }
 		public bool CompareTag(string t) => go.tag == t;
 		public Component GetComponent(Type t) => go.GetComponent(t);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 		public void SendMessage(string method, SendMessageOptions options) { go.SendMessage(method, options); }
 		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(method, value, options); }
-		public void BroadcastMessage(string method, SendMessageOptions options) { go.BroadcastMessage(method, options); }
 	}
 
 	public partial class Behaviour : Component
@@ -174,8 +155,6 @@ namespace UnityEngine
 			return null;
 		}
 		public void StopCoroutine(string method) { EngineHost.Stop(this, c => c.method == method); }
-		public void StopCoroutine(IEnumerator routine) { EngineHost.Stop(this, c => c.root == routine); }
-		public void StopCoroutine(Coroutine routine) { EngineHost.Stop(this, c => c == routine); }
 		public void Invoke(string method, float time) { EngineHost.invokes.Add(new EngineHost.Call { owner = this, method = method, due = Time.time + time }); }
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -186,7 +165,6 @@ namespace UnityEngine
 		Transform up;
 		public Vector3 localPosition, localScale = Vector3.one, localEulerAngles;
 		public Quaternion localRotation = Quaternion.identity;
-		public Quaternion rotation { get => localRotation; set => localRotation = value; }
 		static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x == 0 ? a.x : a.x / s.x, s.y == 0 ? a.y : a.y / s.y, s.z == 0 ? a.z : a.z / s.z);
 		public Vector3 lossyScale => up == null ? localScale : Vector3.Scale(up.lossyScale, localScale);
 		public Vector3 position
@@ -195,7 +173,6 @@ namespace UnityEngine
 			set => localPosition = up == null ? value : Div(value - up.position, up.lossyScale);
 		}
 		public Transform parent { get => up; set => SetParent(value, true); }
-		public Transform root => up == null ? this : up.root;
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -208,12 +185,6 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
 		public int GetSiblingIndex() => up == null ? EngineHost.Roots.IndexOf(go) : up.children.IndexOf(this);
-		public void SetSiblingIndex(int i)
-		{
-			if (up == null) return;
-			up.children.Remove(this);
-			up.children.Insert(Mathf.Clamp(i, 0, up.children.Count), this);
-		}
 		public Transform Find(string path)
 		{
 			Transform t = this;
@@ -243,12 +214,10 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 	public sealed partial class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
 		internal string method;
-		internal IEnumerator root;
 		internal readonly List<IEnumerator> stack = new List<IEnumerator>();
 		internal object wait;
 		internal int frame;

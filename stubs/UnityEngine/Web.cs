@@ -35,20 +35,18 @@ namespace UnityEngine
 		public void AddField(string name, int value) { AddField(name, value.ToString()); }
 	}
 
-	public partial class WWW : IDisposable
+	public partial class WWW
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(15) };
 		readonly Task task;
 		byte[] body;
 		string err;
 		Texture2D tex;
-		public string url { get; private set; }
 		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			Uri target = Route(url);
 			if (target == null) { err = "Cannot resolve destination host"; task = Task.CompletedTask; return; }
 			HttpRequestMessage req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, target);
@@ -106,6 +104,5 @@ namespace UnityEngine
 				return tex;
 			}
 		}
-		public void Dispose() { }
 	}
 }

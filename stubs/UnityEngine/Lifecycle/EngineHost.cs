@@ -113,7 +113,7 @@ namespace UnityEngine
 		internal static Coroutine Run(MonoBehaviour owner, IEnumerator e, string method)
 		{
 			if (e == null) return null;
-			Coroutine co = new Coroutine { owner = owner, method = method, root = e };
+			Coroutine co = new Coroutine { owner = owner, method = method };
 			co.stack.Add(e);
 			if (!owner.go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!"); co.done = true; return co; }
 			routines.Add(co);
@@ -144,20 +144,18 @@ namespace UnityEngine
 			}
 			co.done = true;
 		}
-		static bool Ready(Coroutine co, bool endOfFrame)
+		static bool Ready(Coroutine co)
 		{
 			object w = co.wait;
-			if (w is WaitForEndOfFrame) return endOfFrame;
-			if (endOfFrame) return false;
 			if (w is WaitForSeconds s) return Time.time >= co.since + s.seconds && Time.frameCount > co.frame;
 			if (w is WWW www) { www.Wait(); return true; }
 			if (w is Coroutine c) return c.done;
 			return Time.frameCount > co.frame;
 		}
-		static void Resume(bool endOfFrame)
+		static void Resume()
 		{
 			foreach (Coroutine co in routines.ToArray())
-				if (!co.done && Ready(co, endOfFrame)) Advance(co);
+				if (!co.done && Ready(co)) Advance(co);
 			routines.RemoveAll(c => c.done);
 		}
 
@@ -281,14 +279,13 @@ namespace UnityEngine
 			foreach (Component c in frame)
 				if (!c.started && c.isOn && !c.destroyed) { c.started = true; Message(c, "Start"); }
 			Each(frame, "Update");
-			Resume(false);
+			Resume();
 			foreach (Call i in invokes.Where(i => i.due <= Time.time).ToArray())
 				if (invokes.Remove(i) && !i.owner.destroyed) Message(i.owner, i.method);
 			Each(frame, "LateUpdate");
 			GUI.Begin();
 			Each(frame, "OnGUI");
 			GUI.End();
-			Resume(true);
 			foreach (KeyValuePair<Object, float> d in doomed.Where(d => d.Value <= Time.time).ToArray()) { doomed.Remove(d); DestroyNow(d.Key); }
 			all.RemoveAll(g => g.destroyed);
 			comps.RemoveAll(c => c.destroyed);
