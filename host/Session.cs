@@ -96,10 +96,19 @@ public class Session
             case "frames": Frames(int.Parse(a[1])); return;
             case "show": o.Write(Screen()); return;
             case "pause": EngineHost.Pause(a[1] == "on"); break;
+            // What the device's plugins send back (UnitySendMessage), and the player's answer to the device's dialog.
+            case "message":
+                if ((g = Find(a[1])) == null) return;
+                g.SendMessage(a[2], string.Join(" ", a.Skip(3)));
+                break;
+            case "dialog":
+                if (a[1] != "yes" && a[1] != "no") throw new FormatException();
+                if (!NativeKit.NativeDialog.Answer(a[1] == "yes")) { o.WriteLine("no dialog is open"); return; }
+                break;
             case "remote": if (!Remote(a)) return; break;
             case "quit": quit = true; return;
             default:
-                o.WriteLine("unknown command '" + a[0] + "'; commands: click type submit drag gui mouse scroll pinch key wait frames show remote pause quit");
+                o.WriteLine("unknown command '" + a[0] + "'; commands: click type submit drag gui mouse scroll pinch key wait frames show remote pause message dialog quit");
                 return;
         }
         Frame();

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using ExitGames.Client.Photon.Chat;
 using UnityEngine;
@@ -202,6 +203,41 @@ public class StartTests
         Assert.Contains("AdMob createBanner", play.Do("gui Create Banner"));
         AdBridge.adcooldown = 120;
         Assert.Contains("cooldown...59 min left", play.Do("gui Create Banner"));
+    }
+
+    [Fact]
+    public void DeviceMessageReachesTheAdBridge() => Run(nameof(DeviceMessage));
+
+    static void DeviceMessage()
+    {
+        Assert.Contains("AdBridge :: Received Ad -> Mvad", new Play().Do("message AdBridge MvadBannerEvents SUCCESS"));
+    }
+
+    [Fact]
+    public void NextStartKeepsMuteAccountAndPromotionDate()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+        Environment.SetEnvironmentVariable("UNITY_PREFS", file);
+        try
+        {
+            Run(nameof(FirstStart));
+            Run(nameof(NextStart));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_PREFS", null);
+            File.Delete(file);
+        }
+    }
+
+    static void FirstStart() => new Play().Do("click sound_btn", "click multi_btn", "wait 1", "type input_txt Keeper", "click login_btn", "wait 2");
+
+    static void NextStart()
+    {
+        var play = new Play();
+        Assert.Contains("name_txt: Keeper", play.Do("wait 2", "click multi_btn", "wait 2", "show"));
+        Assert.Contains("(muted)", play.Screen());
+        Assert.Empty(Promo());
     }
 
     [Fact]

@@ -1,10 +1,13 @@
-// Stand-in for the game's account API (the form commands that CloudNet posts), with accounts kept in memory.
+// Stand-in for the game's account API (the form commands that CloudNet posts), with accounts kept in memory or in a file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace GameServer
 {
@@ -26,6 +29,34 @@ namespace GameServer
         static readonly string[] commands = "bind_account update_country rename escape win lose like friends friend_add friend_remove verify_iap charge morale pre_check_in check_in".Split(' ');
         static List<Account> accounts = new List<Account>();
         static HashSet<string> receipts = new HashSet<string>();
+        static string file;
+        // Every field of the accounts, those the answers leave out included.
+        static readonly JsonSerializerSettings all = new JsonSerializerSettings { ContractResolver = new AllFields() };
+
+        class AllFields : DefaultContractResolver
+        {
+            protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization s)
+            {
+                var p = base.CreateProperty(m, s);
+                p.Ignored = false;
+                return p;
+            }
+        }
+
+        // Keeps the accounts in FILE: read now, written by Save.
+        public static void Keep(string path)
+        {
+            file = path;
+            if (!File.Exists(file)) return;
+            var kept = JsonConvert.DeserializeAnonymousType(File.ReadAllText(file), new { accounts, receipts }, all);
+            accounts = kept.accounts;
+            receipts = kept.receipts;
+        }
+
+        public static void Save()
+        {
+            if (file != null) File.WriteAllText(file, JsonConvert.SerializeObject(new { accounts, receipts }, all));
+        }
 
         static string Text(DateTime d) { return d.ToString(Format, CultureInfo.InvariantCulture); }
         static DateTime Date(string s) { return DateTime.ParseExact(s, Format, CultureInfo.InvariantCulture); }

@@ -1,4 +1,4 @@
-// Stand-in for the game's HTTP servers (API, remote config, assets, promotion image): a small in-memory HTTP/1.1 server on 127.0.0.1.
+// Stand-in for the game's HTTP servers (API, remote config, assets, promotion image): a small HTTP/1.1 server on 127.0.0.1; its accounts in the file named after the port on its command line, or in memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +28,7 @@ namespace GameServer
 
         public static void Main(string[] args)
         {
+            if (args.Length > 1) Api.Keep(args[1]);
             Console.WriteLine("listening 127.0.0.1:" + Start(args.Length > 0 ? int.Parse(args[0]) : 0));
             Console.Out.Flush();
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
@@ -84,7 +85,11 @@ namespace GameServer
                     if (first[0] == "POST" && path == "/")
                     {
                         var form = Form(h.GetValueOrDefault("Content-Type") ?? "", data);
-                        lock (gate) body = Encoding.UTF8.GetBytes(Api.Run(form));
+                        lock (gate)
+                        {
+                            body = Encoding.UTF8.GetBytes(Api.Run(form));
+                            Api.Save();
+                        }
                     }
                     else if (first[0] == "GET" && path == "/fire")
                         body = Encoding.UTF8.GetBytes(Fire(query));

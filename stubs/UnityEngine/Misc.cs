@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -37,15 +38,19 @@ namespace UnityEngine
 
 	public static partial class PlayerPrefs
 	{
-		static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
+		// Kept in the file that UNITY_PREFS names (read at the start, written at each change); else in memory.
+		static readonly string file = Environment.GetEnvironmentVariable("UNITY_PREFS");
+		static readonly Dictionary<string, object> prefs = string.IsNullOrEmpty(file) || !File.Exists(file) ? new Dictionary<string, object>()
+			: JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(file)).ToDictionary(p => p.Key, p => p.Value is long l ? (int)l : p.Value);
+		static void Changed() { if (!string.IsNullOrEmpty(file)) File.WriteAllText(file, JsonConvert.SerializeObject(prefs)); }
 		static T Get<T>(string key, T def) { object v; return prefs.TryGetValue(key, out v) && v is T t ? t : def; }
 		public static string GetString(string key, string def = "") => Get(key, def);
 		public static int GetInt(string key, int def = 0) => Get(key, def);
 		public static float GetFloat(string key, float def = 0f) => Get(key, def);
-		public static void SetString(string key, string v) { prefs[key] = v; }
-		public static void SetInt(string key, int v) { prefs[key] = v; }
+		public static void SetString(string key, string v) { prefs[key] = v; Changed(); }
+		public static void SetInt(string key, int v) { prefs[key] = v; Changed(); }
 		public static bool HasKey(string key) => prefs.ContainsKey(key);
-		public static void DeleteAll() { prefs.Clear(); }
+		public static void DeleteAll() { prefs.Clear(); Changed(); }
 	}
 
 	public static partial class Debug
