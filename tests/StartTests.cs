@@ -191,11 +191,13 @@ public class StartTests
     }
 
     [Fact]
-    public void DeviceMessageReachesTheAdBridge() => Run(nameof(DeviceMessage));
+    public void DeviceMessageReachesTheAdBridgeAndAClickStartsTheCooldown() => Run(nameof(DeviceMessage));
 
     static void DeviceMessage()
     {
-        Assert.Contains("AdBridge :: Received Ad -> Mvad", new Play().Do("message AdBridge MvadBannerEvents SUCCESS"));
+        var play = new Play();
+        Assert.Contains("Clicked Ad -> Mvad", play.Do("message AdBridge MvadBannerEvents CLICK"));
+        Assert.Contains("AdBridge :: cooldown...60 min left", play.Do("gui Create Banner"));
     }
 
     [Fact]
