@@ -141,13 +141,17 @@ public class Session
             case "leave":
                 if (!PhotonServer.RemoteLeave(a[2])) o.WriteLine("no remote player " + a[2] + " in the room");
                 return true;
+            case "pick":
+                if (!PhotonServer.Pick(a[2], int.Parse(a[3]))) o.WriteLine("no remote player " + a[2] + " in the room");
+                return true;
             case "drop": PhotonServer.Drop(); return true;
             case "api":
-                // Purchases reach the server only through the store.
-                if (a[2] == "verify_iap") break;
+                // Each field once, the last given winning; purchases reach the server only through the store.
+                Dictionary<string, string> fields = new Dictionary<string, string> { { "cmd", a[2] } };
+                foreach (string kv in a.Skip(3)) fields[kv.Substring(0, kv.IndexOf('='))] = kv.Substring(kv.IndexOf('=') + 1);
+                if (fields["cmd"] == "verify_iap") { o.WriteLine("api: verify_iap is refused: purchases go through the store"); return false; }
                 WWWForm form = new WWWForm();
-                form.AddField("cmd", a[2]);
-                foreach (string kv in a.Skip(3)) form.AddField(kv.Substring(0, kv.IndexOf('=')), kv.Substring(kv.IndexOf('=') + 1));
+                foreach (KeyValuePair<string, string> f in fields) form.AddField(f.Key, f.Value);
                 WWW w = new WWW("https://api.gameservice.example/", form);
                 while (!w.isDone) System.Threading.Thread.Sleep(5);
                 string status;
@@ -160,7 +164,7 @@ public class Session
                 TNet.TNManager.Deliver("Message", a[2] + "|" + a[3], a[4], a.Length > 5 ? string.Join(" ", a.Skip(5)) : "");
                 return true;
         }
-        o.WriteLine("remote: room NAME MAX [k=v..] [players=N] | join ID [NAME] [LV] [k=v..] | leave ID | drop | api CMD [k=v..] | online NAME [STATE] [LV] | offline NAME | msg ID NICK MSG [PARAM]");
+        o.WriteLine("remote: room NAME MAX [k=v..] [players=N] | join ID [NAME] [LV] [k=v..] | leave ID | pick ID UNIT | drop | api CMD [k=v..] | online NAME [STATE] [LV] | offline NAME | msg ID NICK MSG [PARAM]");
         return false;
     }
 

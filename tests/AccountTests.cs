@@ -114,6 +114,17 @@ public class AccountTests
     }
 
     [Fact]
+    public void SettingsLoginWithAnUnknownAccountIsRefused() => Isolated.Run(typeof(AccountTests), nameof(UnknownLogin));
+
+    static void UnknownLogin()
+    {
+        var play = new Play();
+        play.Do("click score_btn", "wait 1", "click bing_btn", "wait 1", "type email nobody@example.com", "type pwd secret", "click LoginWin/btn", "wait 1");
+        Assert.Contains("info_txt: HTTP/1.1 404 Unknown account", Section(play.Screen(), "Alert"));
+        Assert.False(GameData.IsLogin);
+    }
+
+    [Fact]
     public void UpgradeCheckStopsOnlyOlderBuilds() => Isolated.Run(typeof(AccountTests), nameof(Upgrade));
 
     static void Upgrade()

@@ -84,6 +84,23 @@ public class OnlineTests
     }
 
     [Fact]
+    public void OtherPlayersOwnTheirPlayerAndTrainTheUnitPickedForThem() => Run(nameof(OtherPlayers));
+
+    static void OtherPlayers()
+    {
+        var p = Lobby();
+        Match(p, "game1v1_btn", "b Bob 3");
+        p.Do("click playerHUD2", "remote pick b 5", "wait 10");
+        string s = p.Screen();
+        Assert.Contains("playerHUD2: Bob money", s);
+        Assert.Contains("lv: Lv.3", s);
+        Assert.Contains(DFE.instance.teamB, t => t.id == 5);
+        Assert.All(DFE.instance.teamB, t => Assert.Contains(t.id, new[] { 5, 16 }));
+        p.Do("remote leave b", "frames 1");
+        Assert.Single(Object.FindObjectsOfType<PlayerInstance>());
+    }
+
+    [Fact]
     public void OnlineMatchHasEmojisChatMoraleAndReportsTheEscape() => Run(nameof(InGame));
 
     static void InGame()
@@ -169,7 +186,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void MatchCountsDownOnlyWhileFullAndHandsMasterToLowestPing() => Run(nameof(MatchStart));
+    public void MatchCountsDownOnlyWhileFullAndKeepsTheMasterRoleFromRemotePlayers() => Run(nameof(MatchStart));
 
     static void MatchStart()
     {
@@ -185,8 +202,20 @@ public class OnlineTests
         Assert.True(InRoom.instance.leave_btn.GetComponent<UIButton>().isEnabled);
         p.Do("remote join e Eve 2 ping=10", "wait 5");
         Assert.Contains("== IngamePage", p.Screen());
-        Assert.Equal("e", PhotonNetwork.masterClient.name);
-        Assert.False(BattleNet.isMasterClient);
+        Assert.True(BattleNet.isMasterClient);
+    }
+
+    [Fact]
+    public void AQuickMatchRoomAnotherPlayerMadeStartsWithTheMasterRoleHere() => Run(nameof(OthersRoom));
+
+    static void OthersRoom()
+    {
+        var p = Lobby();
+        p.Do("remote room near 2 l=1 players=1", "click free_btn", "click game1v1_btn", "wait 1");
+        Assert.Equal("near", BattleNet.room.name);
+        Assert.Contains("textlist| The game starts in 4...", p.Screen());
+        p.Do("wait 4");
+        Assert.Contains("== IngamePage", p.Screen());
     }
 
     [Fact]
@@ -217,7 +246,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void JoinByCodeWarnsOnEmptyOrUnknownCodeAndJoinsOthersRoomAsWatcher() => Run(nameof(JoinByCode));
+    public void JoinByCodeWarnsOnEmptyOrUnknownCodeAndSeatsThePlayerInOthersRoom() => Run(nameof(JoinByCode));
 
     static void JoinByCode()
     {
@@ -237,7 +266,7 @@ public class OnlineTests
         p.Do("remote room 4321 20 t=6 i=false players=2", "click join_btn", "wait 0.5");
         string s = p.Screen();
         Assert.Contains("code: Room code: 4321", s);
-        Assert.Contains("list_players| Alice (Lv.1) - Watcher", s);
+        Assert.Contains("list_players| Alice (Lv.1) - Player", s);
         Assert.False(StartOn);
     }
 

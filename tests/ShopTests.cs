@@ -15,6 +15,9 @@ public class ShopTests
     [Fact]
     public void ShopWaitsForStorePricesAndTakesClicksOnlyOnIPhone() => Isolated.Run(typeof(ShopTests), nameof(PricesAndPlatform));
 
+    [Fact]
+    public void NoTypedCommandReachesThePurchaseCheck() => Isolated.Run(typeof(ShopTests), nameof(TypedPurchase));
+
     static Play Open()
     {
         Application.platform = RuntimePlatform.IPhonePlayer;
@@ -81,5 +84,14 @@ public class ShopTests
         p.Do("click Shop/btn_close", "wait 1", "click shop_btn", "frames 1");
         Assert.Contains("60 Crystals | 6.00元", p.Screen());
         Assert.Contains("300 Crystals | 30元", p.Screen());
+    }
+
+    static void TypedPurchase()
+    {
+        Play p = new Play();
+        string id = p.Account(), iap = " id=" + id + " product=com.example.battle.gold6 data=" + Receipt("gold6", Guid.NewGuid().ToString());
+        Assert.Contains("refused", p.Do("remote api verify_iap" + iap));
+        Assert.Contains("refused", p.Do("remote api login cmd=verify_iap" + iap));
+        Assert.Contains("\"crystal\":20,\"charge\":0", p.Do("remote api update_country id=" + id));
     }
 }

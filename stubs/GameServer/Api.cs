@@ -127,7 +127,8 @@ namespace GameServer
 
         static string Login(string account, string password)
         {
-            var u = account.Length == 0 ? null : accounts.Find(a => a.username == account || a.email == account || a.phone == account);
+            // Only a login that names no account makes a new one.
+            var u = account.Length == 0 ? null : accounts.Find(a => a.username == account || a.email == account || a.phone == account) ?? throw new Refused(404, "Unknown account");
             if (u != null && u.password != password) throw new Refused(403, "Wrong password");
             if (u == null)
             {

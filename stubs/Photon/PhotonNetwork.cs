@@ -35,8 +35,9 @@ public static class PhotonNetwork
     public static bool connected { get { return offline || online; } }
     public static bool insideLobby { get { return lobby; } }
     public static bool inRoom { get { return room != null; } }
-    public static PhotonPlayer masterClient { get { return room == null ? null : PhotonPlayer.Find(room.masterId); } }
-    public static bool isMasterClient { get { return offline || room != null && room.masterId == player.ID; } }
+    // Remote players run no code, so the master of the local player's room is always the local player.
+    public static PhotonPlayer masterClient { get { return room == null ? null : player; } }
+    public static bool isMasterClient { get { return offline || room != null; } }
     public static PhotonPlayer[] playerList { get { return room == null ? new[] { player } : room.players.ToArray(); } }
     public static string playerName { get { return player.name; } set { player.name = value; } }
     public static int countOfRooms { get { return online ? PhotonServer.rooms.Count : 0; } }
@@ -127,6 +128,7 @@ public static class PhotonNetwork
         lobby = false;
         room = r;
         r.Add(player);
+        foreach (PhotonPlayer p in r.players.Where(p => !p.isLocal)) PhotonServer.Arrive(p);
         Queue("OnJoinedRoom");
     }
 
@@ -148,12 +150,10 @@ public static class PhotonNetwork
         Queue("OnLeftRoom");
     }
 
+    // A remote player given the role would hand it back at once (as Photon does when a master leaves): it stays here.
     public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
     {
-        if (!isMasterClient || room == null || masterClientPlayer == null || !room.players.Contains(masterClientPlayer)) return false;
-        room.masterId = masterClientPlayer.ID;
-        Queue("OnMasterClientSwitched", masterClientPlayer);
-        return true;
+        return room != null && room.players.Contains(masterClientPlayer);
     }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data = null)
@@ -168,7 +168,7 @@ public static class PhotonNetwork
     }
 
     // The prefab's view carries the new id, owner and data while it is cloned, so the clone's Awake/OnEnable can read them.
-    static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int owner, object[] data)
+    internal static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int owner, object[] data)
     {
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         PhotonView view = prefab == null ? null : prefab.GetComponent<PhotonView>();
@@ -190,6 +190,12 @@ public static class PhotonNetwork
     {
         instantiated.Remove(targetGo);
         UnityEngine.Object.Destroy(targetGo);
+    }
+
+    // What Photon cleans up when a player leaves: the objects they own.
+    internal static void DestroyOwned(PhotonPlayer owner)
+    {
+        foreach (GameObject go in instantiated.Where(g => g != null && g.GetComponent<PhotonView>().ownerId == owner.ID).ToArray()) Destroy(go);
     }
 
     public static void DestroyAll()
@@ -260,6 +266,8 @@ public static class PhotonNetwork
             foreach (PhotonView v in FindObjectsOfType<PhotonView>())
                 if (v.observed != null && v.isMine)
                     Call(v.observed, "OnPhotonSerializeView", new object[] { new PhotonStream(true, null), new PhotonMessageInfo(player, Time.time, v) });
+                else if (v.observed != null && v.owner != null && !v.owner.isLocal)
+                    Call(v.observed, "OnPhotonSerializeView", new object[] { new PhotonStream(false, PhotonServer.Sent(v.owner)), new PhotonMessageInfo(v.owner, Time.time, v) });
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Photon cloud: the rooms and the other clients, driven by the host and the tests.
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
+using UnityEngine;
 
 public static class PhotonServer
 {
@@ -12,11 +13,23 @@ public static class PhotonServer
 
     internal static void Remove(Room room, PhotonPlayer p)
     {
-        if (room.Remove(p) && room == PhotonNetwork.room) PhotonNetwork.Queue("OnMasterClientSwitched", PhotonNetwork.masterClient);
+        room.Remove(p);
         if (room.playerCount == 0) rooms.Remove(room);
     }
 
-    // A room that someone else made, with playerCount remote players in it ("remote1".."remoteN", the first is its master).
+    static PhotonPlayer Remote(string userId)
+    {
+        Room r = PhotonNetwork.room;
+        return r == null ? null : r.players.Find(x => !x.isLocal && x.name == userId);
+    }
+
+    // A remote player's client in the local player's room creates its Player object (InRoom.OnEnable calls PlayerInstance.Create).
+    internal static void Arrive(PhotonPlayer p) { PhotonNetwork.Spawn("Player", Vector3.zero, Quaternion.identity, p.ID, null); }
+
+    // What their client sends for it (PlayerInstance's id, selected, ping): the unit picked for them, selected as in the prefab, their ping.
+    internal static object[] Sent(PhotonPlayer p) { return new object[] { p.unit, 1, p.customProperties["ping"] ?? 0 }; }
+
+    // A room that someone else made, with playerCount remote players in it ("remote1".."remoteN").
     public static Room AddRoom(string name, int maxPlayers, Hashtable customProperties, string[] propsForLobby, int playerCount)
     {
         Room r = new Room(name, new RoomOptions { maxPlayers = maxPlayers, customRoomProperties = customProperties, customRoomPropertiesForLobby = propsForLobby }, null);
@@ -32,18 +45,27 @@ public static class PhotonServer
         if (r == null || PhotonNetwork.offlineMode || r.full) return null;
         PhotonPlayer p = r.Add(new PhotonPlayer(false, 0, userId));
         if (properties != null) p.customProperties.SetAll(properties);
+        Arrive(p);
         PhotonNetwork.Queue("OnPhotonPlayerConnected", p);
         return p;
     }
 
     public static bool RemoteLeave(string userId)
     {
-        Room r = PhotonNetwork.room;
-        PhotonPlayer p = r == null ? null : r.players.Find(x => !x.isLocal && x.name == userId);
+        PhotonPlayer p = Remote(userId);
         if (p == null) return false;
         PhotonNetwork.Queue("OnPhotonPlayerDisconnected", p);
-        Remove(r, p);
+        PhotonNetwork.DestroyOwned(p);
+        Remove(PhotonNetwork.room, p);
         return true;
+    }
+
+    // The unit a remote player in the local player's room picks to train; false when there is no such player.
+    public static bool Pick(string userId, int unit)
+    {
+        PhotonPlayer p = Remote(userId);
+        if (p != null) p.unit = unit;
+        return p != null;
     }
 
     // The connection drops: OnLeftRoom (when in a room), OnConnectionFail, OnDisconnectedFromPhoton.

@@ -27,6 +27,7 @@ public class PhotonPlayer
     public string name;
     public Hashtable customProperties = new Hashtable();
     public int ID { get; internal set; }
+    internal int unit; // a remote player's: the unit their client trains
 
     public PhotonPlayer(bool isLocal, int id, string name)
     {
@@ -71,7 +72,7 @@ public class Room : RoomInfo
     public string[] propertiesListedInLobby;
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal string lobby;
-    internal int masterId, lastId;
+    internal int lastId;
 
     public Room(string name, RoomOptions options, TypedLobby typedLobby)
     {
@@ -91,17 +92,13 @@ public class Room : RoomInfo
         p.ID = ++lastId;
         players.Add(p);
         count = players.Count;
-        if (masterId == 0) masterId = p.ID;
         return p;
     }
 
-    internal bool Remove(PhotonPlayer p)
+    internal void Remove(PhotonPlayer p)
     {
         players.Remove(p);
         count = players.Count;
-        if (masterId != p.ID || count == 0) return false;
-        masterId = players[0].ID;
-        return true;
     }
 
     internal RoomInfo Listing()
