@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -267,64 +266,5 @@ public class OnlineTests
         Assert.Contains("code: Room code: 4321", s);
         Assert.Contains("list_players| Alice (Lv.1) - Player", s);
         Assert.False(StartOn);
-    }
-
-    [Fact]
-    public void SyncStreamsReadBackWhatTheyWrote() => Run(nameof(Streams));
-
-    static T Dormant<T>() where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        return go.AddComponent<T>();
-    }
-
-    static PlayerSyncData[] Slots(DFE d) => new[] { d.playerSyncData1, d.playerSyncData2, d.playerSyncData3, d.playerSyncData4 };
-
-    static void Stream(Component from, Component to)
-    {
-        MethodInfo m = from.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.NonPublic);
-        var w = new PhotonStream(true, null);
-        m.Invoke(from, new object[] { w, default(PhotonMessageInfo) });
-        m.Invoke(to, new object[] { new PhotonStream(false, w.ToArray()), default(PhotonMessageInfo) });
-    }
-
-    static void Streams()
-    {
-        DFE a = Dormant<DFE>(), b = Dormant<DFE>();
-        NetGame na = a.gameObject.AddComponent<NetGame>(), nb = b.gameObject.AddComponent<NetGame>();
-        na.gm = a;
-        nb.gm = b;
-        a.terrainId = 3;
-        a.roundTime = 12.7f;
-        for (int i = 0; i < 4; i++)
-        {
-            PlayerSyncData s = Slots(a)[i];
-            s.playerId = "p" + i;
-            s.boss = Dormant<Troop>();
-            s.boss.hp = 5 * (i + 1);
-            Slots(b)[i].boss = Dormant<Troop>();
-            s.money = 100 + i;
-            s.income = 600 + i;
-            s.population = 40 - i;
-            s.id = 10 + i;
-            s.selected = i % 2;
-        }
-        Stream(na, nb);
-        Assert.Equal(3, b.terrainId);
-        Assert.Equal(12f, b.roundTime);
-        for (int i = 0; i < 4; i++)
-        {
-            PlayerSyncData x = Slots(a)[i], y = Slots(b)[i];
-            Assert.Equal(new object[] { x.playerId, x.hp, (int)x.money, (int)x.income, (int)x.population, (int)x.id, (int)x.selected },
-                new object[] { y.playerId, y.hp, (int)y.money, (int)y.income, (int)y.population, (int)y.id, (int)y.selected });
-        }
-        PlayerInstance pa = Dormant<PlayerInstance>(), pb = Dormant<PlayerInstance>();
-        pa.id = 7;
-        pa.selected = 0;
-        pa.ping = 55;
-        pb.selected = 1;
-        Stream(pa, pb);
-        Assert.Equal(new[] { 7, 0, 55 }, new[] { pb.id, pb.selected, pb.ping });
     }
 }

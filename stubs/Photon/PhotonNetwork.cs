@@ -36,7 +36,6 @@ public static class PhotonNetwork
     public static bool insideLobby { get { return lobby; } }
     public static bool inRoom { get { return room != null; } }
     // Remote players run no code, so the master of the local player's room is always the local player.
-    public static PhotonPlayer masterClient { get { return room == null ? null : player; } }
     public static bool isMasterClient { get { return offline || room != null; } }
     public static PhotonPlayer[] playerList { get { return room == null ? new[] { player } : room.players.ToArray(); } }
     public static string playerName { get { return player.name; } set { player.name = value; } }
@@ -59,8 +58,6 @@ public static class PhotonNetwork
         Queue("OnConnectedToMaster");
         return true;
     }
-
-    public static bool ConnectToMaster(string masterServerAddress, int port, string appID, string gameVersion) { return ConnectUsingSettings(gameVersion); }
 
     public static bool JoinLobby()
     {
@@ -95,14 +92,9 @@ public static class PhotonNetwork
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         if (!connected || room != null) { Debug.LogError("PhotonNetwork: CreateRoom needs a connection and no room"); return false; }
-        if (!offline && roomName != null && PhotonServer.Find(roomName) != null)
-        {
-            Queue("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, "A game with the specified id already exist." });
-            return true;
-        }
+        if (!offline && roomName != null && PhotonServer.Find(roomName) != null) return true;
         Room r = new Room(roomName, roomOptions ?? new RoomOptions(), typedLobby);
         if (!offline) PhotonServer.rooms.Add(r);
-        Queue("OnCreatedRoom");
         Enter(r);
         return true;
     }
@@ -243,15 +235,6 @@ public static class PhotonNetwork
                     catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                     return;
                 }
-    }
-
-    internal static void Reset()
-    {
-        Close();
-        offline = false;
-        player.ID = -1;
-        player.customProperties.Clear();
-        pending.Clear();
     }
 
     class PhotonRunner : UnityEngine.MonoBehaviour

@@ -70,11 +70,4 @@ public static class PhotonServer
 
     // The connection drops: OnLeftRoom (when in a room), OnConnectionFail, OnDisconnectedFromPhoton.
     public static void Drop() { PhotonNetwork.Drop(); }
-
-    public static void Reset()
-    {
-        PhotonNetwork.Reset();
-        rooms.Clear();
-        connects = 0;
-    }
 }

@@ -36,7 +36,6 @@ public class PhotonPlayer
         this.name = name;
     }
 
-    public bool isMasterClient { get { return PhotonNetwork.masterClient == this; } }
 
     public void SetCustomProperties(Hashtable properties)
     {
@@ -140,7 +139,6 @@ public class PhotonView : Photon.MonoBehaviour
 {
     public int viewID;
     public int ownerId;
-    public int group;
     public Component observed;
     public object[] instantiationData;
 
@@ -154,8 +152,6 @@ public class PhotonView : Photon.MonoBehaviour
         foreach (UnityEngine.MonoBehaviour b in GetComponents<UnityEngine.MonoBehaviour>())
             PhotonNetwork.Call(b, methodName, parameters);
     }
-
-    public static PhotonView Get(Component component) { return component.GetComponent<PhotonView>(); }
 }
 
 public class PhotonStream
@@ -163,7 +159,6 @@ public class PhotonStream
     readonly List<object> data;
     int next;
     public readonly bool isWriting;
-    public int Count { get { return data.Count; } }
 
     public PhotonStream(bool write, object[] incomingData)
     {
@@ -173,7 +168,6 @@ public class PhotonStream
 
     public void SendNext(object obj) { data.Add(obj); }
     public object ReceiveNext() { return data[next++]; }
-    public object[] ToArray() { return data.ToArray(); }
 }
 
 public struct PhotonMessageInfo

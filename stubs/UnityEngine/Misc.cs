@@ -153,7 +153,6 @@ namespace UnityEngine
 			prefab.SetActive(true);
 			prefabs[path] = prefab;
 		}
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type t)
 		{
@@ -223,9 +222,6 @@ namespace UnityEngine
 		}
 		public static bool Button(Rect r, string text) => Record(r, text);
 		public static bool Button(Rect r, string text, GUIStyle style) => Record(r, text);
-		public static bool Button(Rect r, GUIContent content) => Record(r, content.text);
-		public static bool Button(Rect r, GUIContent content, GUIStyle style) => Record(r, content.text);
-		public static void Box(Rect r, string text) { }
 		public static void Box(Rect r, GUIContent content) { }
 		public static void DrawTexture(Rect r, Texture image) { }
 		public static void DrawTexture(Rect r, Texture image, ScaleMode mode) { }
@@ -274,7 +270,6 @@ namespace UnityEngine
 		public void Pause() { playing = false; }
 		public void Stop() { playing = false; }
 		public void PlayOneShot(AudioClip c) { played.Add("sfx " + N(c)); }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
 	}
 
 	public partial class Camera : Behaviour

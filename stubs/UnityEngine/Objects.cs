@@ -34,8 +34,6 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object o) { EngineHost.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o) { }
 		public static Object Instantiate(Object original) => EngineHost.Clone(original, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Clone(original, position, rotation);
-		public static T Instantiate<T>(T original) where T : Object => (T)EngineHost.Clone(original, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)EngineHost.Clone(original, position, rotation);
 		public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.Find(typeof(T)).Cast<T>().ToArray();
 		public static T FindObjectOfType<T>() where T : Object => (T)EngineHost.Find(typeof(T)).FirstOrDefault();
