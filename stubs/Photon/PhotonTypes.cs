@@ -36,7 +36,6 @@ public class PhotonPlayer
         this.name = name;
     }
 
-
     public void SetCustomProperties(Hashtable properties)
     {
         foreach (KeyValuePair<object, object> p in properties)
