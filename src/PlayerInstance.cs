@@ -63,9 +63,17 @@ public class PlayerInstance : Photon.MonoBehaviour
 	float pingTime;
 	void Update()
 	{
+		if(playerSyncData != null && playerSyncData.playerId != playerId)
+		{
+			if(playerSyncData.player == this)
+			{
+				playerSyncData.player = null;
+			}
+			playerSyncData = null;
+		}
 		if(playerSyncData == null)
 		{
-			playerSyncData = DFE.instance.GetPlayerSyncData(photonView.owner.name);
+			playerSyncData = DFE.instance.GetPlayerSyncData(playerId);
 			if(playerSyncData != null)
 			{
 				InitPlayerSyncData();

@@ -20,8 +20,8 @@ public class ResultPlayer : MonoBehaviour {
     {
         btn_like.GetComponent<UIButton>().isEnabled = true;
         btn_friend.GetComponent<UIButton>().isEnabled = true;
-        btn_like.GetComponentInChildren<UILabel>().text = Localization.Get("btn-good");
-        btn_friend.GetComponentInChildren<UILabel>().text = Localization.Get("btn-addfriend");
+        btn_like.GetComponentInChildren<UILabel>(true).text = Localization.Get("btn-good");
+        btn_friend.GetComponentInChildren<UILabel>(true).text = Localization.Get("btn-addfriend");
     }
 
     /// <summary>

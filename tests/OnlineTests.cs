@@ -133,6 +133,7 @@ public class OnlineTests
         DFE.instance.playerSyncData2.boss.die();
         DFE.instance.playerSyncData4.boss.die();
         Assert.Contains("title: Victory", Until(p, "info: (g)+"));
+        Assert.DoesNotContain("Exception", p.output.ToString());
         Assert.Equal(1, GameData.user.win);
         Assert.Null(GameObject.Find("player1/btn_like") ?? GameObject.Find("player1/btn_friend"));
         Assert.Contains("TNet send Message to " + bob + ": " + GameData.user.id + "|Alice, /liked", p.Do("click player2/btn_like"));
@@ -214,6 +215,19 @@ public class OnlineTests
         Assert.Contains("textlist| The game starts in 4...", p.Screen());
         p.Do("wait 4");
         Assert.Contains("== IngamePage", p.Screen());
+    }
+
+    [Fact]
+    public void AQuickMatchKeepsTheLocalPlayerInTheSeatHeMovesToWhenTheFirstPlayerLeaves() => Run(nameof(FirstLeaves));
+
+    static void FirstLeaves()
+    {
+        var p = Lobby();
+        p.Do("remote room near 2 l=1 players=1", "click free_btn", "click game1v1_btn", "wait 0.5");
+        p.Do("remote leave remote1", "remote join b Bob", "wait 6");
+        Assert.Contains("playerHUD1: Alice money", p.Screen());
+        DFE.instance.playerSyncData2.boss.die();
+        Assert.Contains("player1: Alice  Lv.1", Until(p, "info: (g)+"));
     }
 
     [Fact]
