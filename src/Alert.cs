@@ -17,6 +17,7 @@ public class Alert : MonoBehaviour
 		// Without an action only a centred OK button shows; with one, OK shifts right to sit
 		// beside close.
 		if(action == null){
+			alert.goAction = null;
 			alert.btn_close.SetActive(false);
 			alert.btn_ok.transform.localPosition = new Vector3(0,-60,0);
 		} else {
@@ -52,8 +53,6 @@ public class Alert : MonoBehaviour
 
 	void Close()
 	{
-		// A recycled alert keeps its old goAction, since Init only sets it when an action is
-		// given.
 		GameObjectPool.Recycle(this.gameObject);
 	}
 }

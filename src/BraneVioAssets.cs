@@ -35,6 +35,7 @@ public class BraneVioAssets
         if(!string.IsNullOrEmpty(w.error))
         {
             Debug.LogWarning(w.error);
+            yield break;
         }
         // An empty body keeps the cached copy unchanged.
         if(w.bytesDownloaded > 0)

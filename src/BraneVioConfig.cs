@@ -61,7 +61,7 @@ public class BraneVioConfig
             Debug.Log("ParseJson Failed! " + e);
         }
         if(dict != null && dict.ContainsKey(key))
-            return dict[key] as string;
+            return dict[key] is System.IConvertible ? System.Convert.ToString(dict[key], System.Globalization.CultureInfo.InvariantCulture) : null;
         return defaultValue;
     }
 
@@ -75,10 +75,10 @@ public class BraneVioConfig
 
     public static float GetFloat(string key, float defaultValue = 0f)
     {
-        string str = GetString(key, defaultValue.ToString());
-        // Formatting and parsing both use the current culture, so 1.5 written as 1,5 still reads
-        // back.
-        return System.Convert.ToSingle(str);
+        string str = GetString(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        // Formatting and parsing both use the invariant culture, as the server writes 1.5 on any
+        // device.
+        return System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

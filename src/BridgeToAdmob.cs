@@ -52,7 +52,7 @@ public class BridgeToAdmob : MonoBehaviour
 		
 		// Each plugin event is routed to AdBridge tagged "Admob", so banner arrival applies any
 		// pending hide.
-		Prime31.AdMob.receivedAdEvent += () => AdBridge.receivedAdEvent ("Admob");
+		Prime31.AdMob.receivedAdEvent += () => { isReceivedAd = true; AdBridge.receivedAdEvent ("Admob"); };
 		Prime31.AdMob.failedToReceiveAdEvent += (string obj) => {
 			AdBridge.failedToReceiveAdEvent ("Admob");
 		};

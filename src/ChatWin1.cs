@@ -25,6 +25,7 @@ public class ChatWin1 : MonoBehaviour,IChatClientListener
 	
 	chatState state = chatState.disconnected;
 	bool isOpen;
+	bool inChat;
 	private float cooldown;
 	private string userId;
 	
@@ -113,11 +114,12 @@ public class ChatWin1 : MonoBehaviour,IChatClientListener
 	
 	void MessageSend()
 	{
-		if(input.value!=string.Empty && cooldown>0)
+		if(input.value!=string.Empty && cooldown<=0)
 		{
 			if(GameData.user.gold > 0)
 			{
 				state = chatState.sending;
+				chatClient.PublishMessage("main-cn", input.value);
 			}
 			else
 			{
@@ -131,6 +133,7 @@ public class ChatWin1 : MonoBehaviour,IChatClientListener
 	}
 	
 	public static void Connect(string id) {
+		instance.inChat = true;
 		instance.userId = id;
 		instance.chatClient.Connect("YOUR_PHOTON_CHAT_APP_ID", "1.0"
 			, new ExitGames.Client.Photon.Chat.AuthenticationValues(id));
@@ -142,6 +145,7 @@ public class ChatWin1 : MonoBehaviour,IChatClientListener
 	}
 	
 	public static void Disconnect() {
+		instance.inChat = false;
 		instance.chatClient.Disconnect();
 	}
 	
@@ -156,7 +160,7 @@ public class ChatWin1 : MonoBehaviour,IChatClientListener
 	{
 		state = chatState.disconnected;
 
-		if(isActiveAndEnabled) {
+		if(isActiveAndEnabled && inChat) {
 			Trace.Log(Time.time - time);
 			Reconnect();
 		}
@@ -186,6 +190,11 @@ public class ChatWin1 : MonoBehaviour,IChatClientListener
 		for (int i = 0; i < senders.Length; i++) {
 			Trace.Log("OnGetMessages=>"+channelName + " " + senders[i] + " " + messages[i] );
 			textList.Add(messages[i].ToString());
+			// The own message coming back ends the sending.
+			if(senders[i] == chatClient.UserId && state == chatState.sending) {
+				state = chatState.connected;
+				input.value = string.Empty;
+			}
 		}
 	}
 

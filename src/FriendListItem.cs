@@ -143,7 +143,7 @@ public class FriendListItem : MonoBehaviour
         } else {
             // With no current room, a private 2-player room is created and its name is used for
             // the invite.
-            string roomName = string.Empty;
+            roomName = string.Empty;
             if (BattleNet.room != null)
                 roomName = BattleNet.room.name;
             else

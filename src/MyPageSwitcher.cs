@@ -17,8 +17,8 @@ public class MyPageSwitcher
   static void Hide (MyPage page)
   {
     if (page == null) return;
-    page.gameObject.SetActive (false);
     page.SendMessage ("OnExit", SendMessageOptions.DontRequireReceiver);
+    page.gameObject.SetActive (false);
   }
 
   static void SlideTransform (MyPage page, Vector3 from, Vector3 to, System.Action onComplete)

@@ -11,8 +11,12 @@ public class ReconnectPage : MonoBehaviour {
 	void Awake () {
 		UIEventListener.Get(reconnect_btn).onClick += onReconnect;
 		UIEventListener.Get(cancel_btn).onClick += onCancel;
-        // The lobby handler is added in Awake and never removed, so it outlives this object.
+        // The lobby handler is added in Awake and removed in OnDestroy.
         BattleNet.OnInLobby += GotoLobby;
+	}
+
+	void OnDestroy(){
+		BattleNet.OnInLobby -= GotoLobby;
 	}
 	
 	void OnEnable(){

@@ -45,6 +45,7 @@ public class SoundManager : MonoBehaviour
   public static void StopBGM(float fadeTime = 2)
   {
     if (instance == null) CreateInstance();
+    instance.StopAllCoroutines();
     // With a fade the music keeps playing at zero volume; only a fadeTime of 0 pauses it.
     if (fadeTime != 0)
       instance.StartCoroutine(FadeSound(bgm, bgm.volume, 0, fadeTime));
@@ -56,6 +57,7 @@ public class SoundManager : MonoBehaviour
   public static void PlayBGM(string name, float fadeTime = 2)
   {
     if (instance == null) CreateInstance();
+    instance.StopAllCoroutines();
     bgmPlayingClip = name;
     bgm.clip = GetClip(name);
     bgm.loop = true;
@@ -110,14 +112,14 @@ public class SoundManager : MonoBehaviour
     // AddComponent runs Awake at once, so instance and both sources exist before the caller
     // continues.
     go.AddComponent(type);
-    Object.DontDestroyOnLoad(go);
 
     // Groups the manager under a shared root object, creating the root if none exists with this
-    // name.
+    // name; the root is what persists.
     string dataName = "[ELVIVIA]";
     var data = GameObject.Find(dataName);
     if (data == null)
       data = new GameObject(dataName);
     go.transform.parent = data.transform;
+    Object.DontDestroyOnLoad(data);
   }
 }

@@ -259,6 +259,8 @@ public class Troop : deEntity
 				{
 					dis = Mathf.Sqrt(dis);
 					deep = (spacing - dis) * 0.5f;
+					// Troops on the same point are pushed apart along x.
+					if(dis == 0) dx = dis = 1;
 					dx = dx/dis*deep;
 					dy = dy/dis*deep;
 					ox = dx*0.5f;

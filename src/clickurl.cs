@@ -7,9 +7,9 @@ public class clickurl : MonoBehaviour
 
 	void Start()
 	{
-		// With the default true, the sprite is hidden, but the component stays active and OnClick
-		// can still fire.
-		if(hideInMobile){
+		// With the default true, the sprite is hidden on mobile, but the component stays active and
+		// OnClick can still fire.
+		if(hideInMobile && Application.isMobilePlatform){
 			GetComponent<UISprite>().enabled = false;
 		}
 	}

@@ -23,6 +23,7 @@ public class deEngine : MonoBehaviour
 		{
 			sceneList[i].game = null;
 		}
+		sceneList.Clear();
 	}
 
 	public void Step()

@@ -118,12 +118,16 @@ public class FriendTests
         var p = Online();
         Friends(p, "Ann", "Ben", "Cat", "Dan", "Eve");
         Assert.Equal(5, GameData.friends.Count);
+        // A deletion asked for and called off leaves nothing behind on the reused alert.
+        p.Do("click friend_btn", "wait 1", "click edit_btn", "click btn_invite#1", "click Alert/btn_close", "click edit_btn");
         string fay = Account(p, "Fay");
         p.Do("remote msg " + fay + " Fay /friend", "click NoticeWin/btn_close", "wait 1");
         Assert.DoesNotContain("== Alert", p.Screen());
 
         string sent = p.Do("remote msg " + fay + " Fay /friend", "wait 1", "click NoticeWin/btn_ok", "wait 1");
         Assert.Contains("info_txt: Your friend list is full.", p.Screen());
+        p.Do("click Alert/btn_ok", "wait 1");
+        Assert.Equal(5, GameData.friends.Count);
         Assert.DoesNotContain("/friendSucced", sent);
         Assert.DoesNotContain("\"nickname\":\"Fay\"", ServerFriends(p, GameData.user.id));
     }

@@ -93,6 +93,22 @@ public class StartTests
         Assert.StartsWith("Season 1", BraneVioAssets.GetString("news"));
         play.Do("frames 1");
         Assert.StartsWith("Season 1", BraneVioAssets.GetString("news"));
+        // An asset the server no longer has keeps its stored copy.
+        PlayerPrefs.SetString("gone", "kept");
+        BraneVioAssets.GetString("gone");
+        play.Do("frames 1");
+        Assert.Equal("kept", BraneVioAssets.GetString("gone"));
+        // Numbers, and decimals written with a dot, read the same on a device with a comma locale.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            BraneVioConfig.ParseJson("{\"adcooldown\":45,\"videoad\":\"0.5\",\"scale\":1.25}");
+            Assert.Equal(45, BraneVioConfig.GetInt("adcooldown"));
+            Assert.Equal(0.5f, BraneVioConfig.GetFloat("videoad"));
+            Assert.Equal(1.25f, BraneVioConfig.GetFloat("scale"));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -109,6 +125,11 @@ public class StartTests
         Assert.Contains("OpenURL: https://gamer-service.example/promo", play.Do("frames 1"));
         play.Do("wait 0.6");
         Assert.Empty(Promo());
+        // An image that doesn't load shows nothing, and the next start tries again.
+        global::Promotion.ShowPromotion("{\"source\":\"https://assets.gamer-service.example/gone.png\",\"url\":\"https://gamer-service.example/promo\",\"interval\":\"0\"}");
+        play.Do("wait 1");
+        Assert.Empty(Promo());
+        Assert.False(PlayerPrefs.HasKey("PromotionDate"));
     }
 
     [Fact]
@@ -143,7 +164,7 @@ public class StartTests
         AdBridge.videoad = 0;
         string o = play.Do("gui Hide Banner", "gui Create Banner", "gui Request Interstital", "gui Display Interstital");
         Assert.Contains("AdMob hideBanner True", o);
-        Assert.Contains("AdBridge :: Received Ad -> Admob", o);
+        Assert.Contains("AdMob hideBanner False", o);
         Assert.Contains("AdBridge :: Interstitial Received Ad -> Admob", o);
         Assert.Contains("AdMob displayInterstital: interstitial shown", o);
     }
@@ -170,7 +191,7 @@ public class StartTests
         Assert.Contains("UnityAds Show: video shown", play.Do("gui Display Interstital"));
         Application.systemLanguage = SystemLanguage.English;
         AdBridge.banner = "360";
-        Assert.Contains("AdMob createBanner", play.Do("gui Create Banner"));
+        Assert.Contains("AdMob hideBanner False", play.Do("gui Create Banner"));
     }
 
     [Fact]
@@ -181,11 +202,11 @@ public class StartTests
         var play = new Play();
         AdBridge.instance.useCooldown = false;
         AdBridge.instance.SendMessage("BaiduAppXBannerEvents", "CLICK");
-        Assert.Contains("AdMob createBanner", play.Do("gui Create Banner"));
+        Assert.Contains("AdMob hideBanner False", play.Do("gui Create Banner"));
         PlayerPrefs.SetString("ClickedAdDate", Ago(59));
         Assert.Contains("cooldown...1 min left", play.Do("gui Create Banner"));
         PlayerPrefs.SetString("ClickedAdDate", Ago(61));
-        Assert.Contains("AdMob createBanner", play.Do("gui Create Banner"));
+        Assert.Contains("AdMob hideBanner False", play.Do("gui Create Banner"));
         AdBridge.adcooldown = 120;
         Assert.Contains("cooldown...59 min left", play.Do("gui Create Banner"));
     }
@@ -288,6 +309,15 @@ public class StartTests
         Assert.Equal(-589f, ChatWin1.instance.transform.localPosition.x, 0);
         Assert.Contains("openBtn\">>\"", play.Do("click openBtn", "wait 0.4", "show"));
         Assert.Equal(-1264f, ChatWin1.instance.transform.localPosition.x, 0);
+        // A typed message goes out once, and the button comes back when it does.
+        o = play.Do("type ChatWin1/input hi there", "submit ChatWin1/input", "frames 2", "show");
+        Assert.Contains("GetMessages=>main-cn alice hi there", o);
+        Assert.Contains("chatBtn\"Chat\" ", o);
+        // A requested disconnect holds.
+        ChatWin1.Disconnect();
+        o = play.Do("frames 8");
+        Assert.Contains("OnChatStateChange=>Disconnected", o);
+        Assert.DoesNotContain("OnChatStateChange=>ConnectedToFrontEnd", o);
     }
 
     [Fact]
@@ -299,7 +329,10 @@ public class StartTests
         play.Do("click sound_btn");
         Assert.Equal(1, PlayerPrefs.GetInt("Mute"));
         Assert.Equal(0f, AudioListener.volume);
-        Assert.Contains("== sound: music sd_game (muted); effects timer x4, cheer", play.Do("click start_btn", "click easy_btn", "wait 6.5", "show"));
+        // The game music fades in on its own, as the title music's fade stops.
+        play.Do("click start_btn", "click easy_btn", "wait 1");
+        Assert.InRange(GameObject.Find("SoundManager").GetComponent<AudioSource>().volume, 0.4f, 0.7f);
+        Assert.Contains("== sound: music sd_game (muted); effects timer x4, cheer", play.Do("wait 5.5", "show"));
         play.Do("click quit_btn", "click sound_btn");
         Assert.Equal(1f, AudioListener.volume);
         Assert.Equal("bgm sd_title", AudioSource.played.Last());

@@ -53,11 +53,18 @@ public class UtilityTests
 
         // deEngine: clearing detaches every entity, which returns its object to the pool.
         var engine = new GameObject("engine").AddComponent<deEngine>();
-        var entity = new GameObject("entity").AddComponent<Attack>();
+        var prefab = new GameObject("entity").AddComponent<Attack>().gameObject;
+        var entity = GameObjectPool.Instantiate<Attack>(prefab, null, Vector3.zero);
         entity.game = engine;
         engine.AddChild(entity);
         engine.ClearChild();
         Assert.Null(entity.game);
         Assert.False(entity.gameObject.activeSelf);
+        // Cleared entities leave the list, so the pooled object, taken and added again, returns once.
+        entity = GameObjectPool.Instantiate<Attack>(prefab, null, Vector3.zero);
+        entity.game = engine;
+        engine.AddChild(entity);
+        engine.ClearChild();
+        Assert.NotSame(GameObjectPool.Instantiate<Attack>(prefab, null, Vector3.zero), GameObjectPool.Instantiate<Attack>(prefab, null, Vector3.zero));
     }
 }

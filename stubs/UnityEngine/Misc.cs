@@ -32,6 +32,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = Env("UNITY_PLATFORM", RuntimePlatform.LinuxPlayer);
 		public static SystemLanguage systemLanguage { get; set; } = Env("UNITY_LANGUAGE", SystemLanguage.English);
 		public static bool isEditor => false;
+		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 	}
 
@@ -49,6 +50,7 @@ namespace UnityEngine
 		public static void SetString(string key, string v) { prefs[key] = v; Changed(); }
 		public static void SetInt(string key, int v) { prefs[key] = v; Changed(); }
 		public static bool HasKey(string key) => prefs.ContainsKey(key);
+		public static void DeleteKey(string key) { prefs.Remove(key); Changed(); }
 		public static void DeleteAll() { prefs.Clear(); Changed(); }
 	}
 

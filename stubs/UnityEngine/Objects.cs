@@ -153,6 +153,7 @@ namespace UnityEngine
 			return null;
 		}
 		public void StopCoroutine(string method) { EngineHost.Stop(this, c => c.method == method); }
+		public void StopAllCoroutines() { EngineHost.Stop(this, c => true); }
 		public void Invoke(string method, float time) { EngineHost.invokes.Add(new EngineHost.Call { owner = this, method = method, due = Time.time + time }); }
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -80,6 +80,7 @@ namespace UnityEngine
 					Dictionary<string, string> h = new Dictionary<string, string>();
 					h["STATUS"] = "HTTP/" + r.Version.ToString(2) + " " + (int)r.StatusCode + " " + r.ReasonPhrase;
 					foreach (var kv in r.Headers.Concat(r.Content.Headers)) h[kv.Key] = string.Join(", ", kv.Value);
+					if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
 					body = b;
 					responseHeaders = h;
 				}
