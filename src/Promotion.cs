@@ -119,11 +119,11 @@ public class Promotion : MonoBehaviour
         yield return www;
         // A failed download or data that is no image shows nothing, and clears the date so the
         // next start tries again.
-        if(!string.IsNullOrEmpty(www.error) || !new Texture2D(2, 2).LoadImage(www.bytes)) {
+        image = new Texture2D(2, 2);
+        if(!string.IsNullOrEmpty(www.error) || !image.LoadImage(www.bytes)) {
             PlayerPrefs.DeleteKey("PromotionDate");
             yield break;
         }
-        image = www.texture;
         link = sLink;
         screenRect.width = Screen.width;
         screenRect.height = Screen.height;

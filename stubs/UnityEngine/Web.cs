@@ -40,7 +40,6 @@ namespace UnityEngine
 		readonly Task task;
 		byte[] body;
 		string err;
-		Texture2D tex;
 		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
@@ -96,13 +95,5 @@ namespace UnityEngine
 		public byte[] bytes => task.IsCompleted && body != null ? body : new byte[0];
 		public string text => Encoding.UTF8.GetString(bytes);
 		public int bytesDownloaded => bytes.Length;
-		public Texture2D texture
-		{
-			get
-			{
-				if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(bytes); }
-				return tex;
-			}
-		}
 	}
 }
