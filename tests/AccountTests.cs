@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// J3, J4, J12, J13: accounts, lobby, charge, rename and settings.
+// Accounts, lobby, charge, rename and settings.
 public class AccountTests
 {
     static string Section(string screen, string page) => Regex.Match(screen, "== " + page + "\n(  .*\n)*").Value;

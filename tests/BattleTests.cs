@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J2: a single battle against the computer.
+// A single battle against the computer.
 public class BattleTests
 {
     static void Until(float gameTime)

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// J9: the friends panel; J10: notices from other players over TNet.
+// The friends panel, and notices from other players over TNet.
 public class FriendTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// J5-J8 and J19: online rooms and matches over the Photon stand-in, the reconnect page.
+// Online rooms and matches over the Photon stand-in, the reconnect page.
 public class OnlineTests
 {
     static void Run(string method) => Isolated.Run(typeof(OnlineTests), method);

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// J11: the shop, its store prices and purchases.
+// The shop, its store prices and purchases.
 public class ShopTests
 {
     [Fact]

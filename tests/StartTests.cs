@@ -6,7 +6,7 @@ using ExitGames.Client.Photon.Chat;
 using UnityEngine;
 using Xunit;
 
-// The start, J1 title, J14 remote config, J15 promotion, J16 ads, J17 analytics, J18 chat, J20 sound.
+// The start, title, remote config, promotion, ads, analytics, chat and sound.
 public class StartTests
 {
     static void Run(string method) => Isolated.Run(typeof(StartTests), method);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J21: the utilities' public calls.
+// The utilities' public calls.
 public class UtilityTests
 {
     [Fact]
