@@ -207,7 +207,7 @@ public class DFE : deEngine
 		round = 0;
 		gameTime = 0;
 		// Defaults to type 1 and 1v1 when the room lacks these properties.
-		gameType = (int)BattleNetExtension.GetValue<int>(BattleNet.room.customProperties, "t", 1);
+		gameType = BattleNetExtension.GetValue<int>(BattleNet.room.customProperties, "t", 1);
 		is2v2 = BattleNetExtension.GetValue<bool>(BattleNet.room.customProperties, "i", false);
 		Tracking.MissionBegin (gameType.ToString ());
 		playerSyncData1.SetData(0, 600, populationLimit);
@@ -221,19 +221,19 @@ public class DFE : deEngine
 		{
 			if(gameType == 1)
 			{
-				playerSyncData2.income = (int)550;
+				playerSyncData2.income = 550;
 			}
 			if(gameType == 2)
 			{
-				playerSyncData2.income = (int)650;
+				playerSyncData2.income = 650;
 			}
 			if(gameType == 3)
 			{
-				playerSyncData2.income = (int)850;
+				playerSyncData2.income = 850;
 			}
 			if(gameType == 4)
 			{
-				playerSyncData2.income = (int)1100;
+				playerSyncData2.income = 1100;
 			}
 
 			playerSyncData1.playerId = "player";

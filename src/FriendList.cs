@@ -66,11 +66,11 @@ public class FriendList : MonoBehaviour
     {
 		if (isOpen) {
             isOpen = false;
-            TweenPosition.Begin(base.gameObject, 0.2f, new Vector3(580, -33, 0));
+            TweenPosition.Begin(gameObject, 0.2f, new Vector3(580, -33, 0));
 		} else {
 			isOpen = true;
 			ShowFriendList();
-            TweenPosition.Begin(base.gameObject, 0.2f, new Vector3(164, -33, 0));
+            TweenPosition.Begin(gameObject, 0.2f, new Vector3(164, -33, 0));
 		}
     }
     

@@ -65,12 +65,12 @@ public class NoticeWin : MonoBehaviour
     {
         // Panel height is derived from a 1140 width. For example, with a 16:9 aspect ratio it is
         // about 641, so the panel slides from 380 to 260.
-        float aspect    = (float)Screen.width / (float)Screen.height;
+        float aspect    = (float)Screen.width / Screen.height;
         int   PanelW    = (int)(1140f / aspect);
         startPoint = PanelW/2 + 60;
         endPoint = PanelW/2 - 60;
         transform.localPosition = new Vector3(0, startPoint, 0);
-        TweenPosition.Begin(base.gameObject, 0.2f, new Vector3(0, endPoint, 0));
+        TweenPosition.Begin(gameObject, 0.2f, new Vector3(0, endPoint, 0));
         // Auto-closes after 10 s. Close is triggered on the frame delay drops below 0, and only
         // once.
         delay = 10;
@@ -117,7 +117,7 @@ public class NoticeWin : MonoBehaviour
 
     void Close()
     {
-        TweenPosition.Begin(base.gameObject, 0.2f, new Vector3(0, startPoint, 0));
+        TweenPosition.Begin(gameObject, 0.2f, new Vector3(0, startPoint, 0));
         // Recycling waits 0.3 s so the 0.2 s slide-out tween can finish.
         Invoke("Recycle", 0.3f);
     }

@@ -46,7 +46,7 @@ public class PlayerInfo : MonoBehaviour
     {
         // The emoji bar is hidden while this panel is open and shown again when it closes.
         if (go == btn_close) {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
             IngamePage.instance.emojiBar.SetActive(true);
         }
 
@@ -79,7 +79,7 @@ public class PlayerInfo : MonoBehaviour
 
     public void Show(PlayerSyncData value)
     {
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         playerId = value.playerId;
         nickname.text = value.playerName;
         lv.text = "Lv." + value.lv;

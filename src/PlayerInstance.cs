@@ -420,17 +420,17 @@ public class PlayerSyncData
 				v = 0;
 				if(income > 1000)
 				{
-					v = Random.Range((int)0,8);
+					v = Random.Range(0,8);
 				}
 				if(income > 4000)
 				{
-					v = Random.Range((int)8,15);
+					v = Random.Range(8,15);
 				}
 			}
 		}
 		else
 		{
-			v = income>1200?Random.Range((int)0,15):Random.Range((int)0,8);
+			v = income>1200?Random.Range(0,15):Random.Range(0,8);
 		}
 
 		if(money>15000)

@@ -42,7 +42,7 @@ public class Promotion : MonoBehaviour
     public static void ShowPromotion(string data) {
         if(instance == null) {
             GameObject o = GameObject.Find("BuildSettings");
-            instance = o.gameObject.AddComponent<Promotion>() as Promotion;
+            instance = o.AddComponent<Promotion>();
             instance.Init();
         }
         instance.Load(data);
