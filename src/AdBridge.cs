@@ -110,15 +110,14 @@ public class AdBridge : MonoBehaviour {
 	/// </summary>
 	static bool cooldown {
 		get { 
-			var _cd = adcooldown;
 			// The format string must match the setter's exactly, or ParseExact throws on the
 			// stored value.
-			var _d = DateTime.ParseExact(PlayerPrefs.GetString("ClickedAdDate", "01/01/2000 00:00:00"), "MM'/'dd'/'yyyy' 'HH':'mm':'ss", CultureInfo.InvariantCulture);
+			var clickedDate = DateTime.ParseExact(PlayerPrefs.GetString("ClickedAdDate", "01/01/2000 00:00:00"), "MM'/'dd'/'yyyy' 'HH':'mm':'ss", CultureInfo.InvariantCulture);
 			// Truncated to whole minutes, so 59.9 minutes counts as 59.
-			var _elapse = ((int)(DateTime.Now - _d).TotalMinutes);
+			var elapsed = (int)(DateTime.Now - clickedDate).TotalMinutes;
 			
-			if( _elapse < _cd) {
-				trace ("AdBridge :: cooldown..." + (_cd - _elapse) + " min left");
+			if( elapsed < adcooldown) {
+				trace ("AdBridge :: cooldown..." + (adcooldown - elapsed) + " min left");
 				return true;
 			} else return false;
 		}

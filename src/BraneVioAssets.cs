@@ -50,8 +50,7 @@ public class BraneVioAssets
     static string Hash(string text)
     {
         HashAlgorithm hasher = SHA1.Create();
-        Encoding encode = Encoding.UTF8;
-        byte[] bytes = hasher.ComputeHash(encode.GetBytes(text));
+        byte[] bytes = hasher.ComputeHash(Encoding.UTF8.GetBytes(text));
         string str = string.Empty;
         foreach(var b in bytes)
         {

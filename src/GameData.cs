@@ -37,7 +37,7 @@ public class GameData
 
     public static void Update(string json)
     {
-        GameData data = JsonConvert.DeserializeObject<GameData>(json);
+        JsonConvert.DeserializeObject<GameData>(json);
         account = user.username;
         password = user.password;
     }

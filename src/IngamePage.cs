@@ -163,8 +163,7 @@ public class IngamePage : MonoBehaviour {
 	}
 	
 	void OnClick(GameObject go){
-        int i = go.transform.GetSiblingIndex();
-		PlayerInstance.self.id = i;
+		PlayerInstance.self.id = go.transform.GetSiblingIndex();
 	}
 	
 	public void ShowTip(){
@@ -179,12 +178,11 @@ public class IngamePage : MonoBehaviour {
 	void SetTooltip(int id){
 		EnetityInfo e = gm.grid.eneity[id];
 		UILabel label = tip.GetComponentInChildren<UILabel>();
-		string str = Localization.Format("trooptip", 
+		label.text = Localization.Format("trooptip", 
 		    Localization.Get(e.name),
 		    e.cost, e.population, e.income, e.hp, e.armor, 
 		    e.armorTypeID == 0 ? Localization.Get("light") : Localization.Get("armored"), e.moveSpeed,
 		    e.damage1, e.damage2, e.range, e.weaponSpeed);
-		label.text = str;
 		UISprite sp = GameObject.Find("tipsicon").GetComponent<UISprite>();
 		sp.spriteName = btnz[id].GetComponent<UISprite>().spriteName;
     }

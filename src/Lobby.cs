@@ -118,17 +118,14 @@ public class Lobby : MonoBehaviour {
 	/// checked. Up to 20 may join, and num only sets the "i" flag.
 	/// </summary>
 	public string CreatePrivateGame(int num){
-		string roomname;
-		roomname = UnityEngine.Random.Range(1000, 9999).ToString();
-
-		string Name = roomname;
+		string roomname = UnityEngine.Random.Range(1000, 9999).ToString();
 		int maxPlayers = 20;
 
 		Hashtable customProperty = new Hashtable();
         customProperty.Add("t", 6);
         customProperty.Add("i", num == 4);
 
-		BattleNet.CreateRoom(Name, maxPlayers, customProperty, null, "private");
+		BattleNet.CreateRoom(roomname, maxPlayers, customProperty, null, "private");
 		return roomname;
 	}
 

@@ -85,7 +85,6 @@ public class PlayerData
 	/// </summary>
 	public static string DisplayColorText(string text)
 	{
-		text = "[ff0000]"+text+"[-]";
-		return text;
+		return "[ff0000]"+text+"[-]";
 	}
 }

@@ -113,9 +113,7 @@ public class Promotion : MonoBehaviour
     }
 
     IEnumerator LoadConfig(string source, string url) {
-        string sImage = source;
-        string sLink = url;
-        WWW www = new WWW(sImage);
+        WWW www = new WWW(source);
         yield return www;
         // A failed download or data that is no image shows nothing, and clears the date so the
         // next start tries again.
@@ -124,7 +122,7 @@ public class Promotion : MonoBehaviour
             PlayerPrefs.DeleteKey("PromotionDate");
             yield break;
         }
-        link = sLink;
+        link = url;
         screenRect.width = Screen.width;
         screenRect.height = Screen.height;
         // Fits the image inside 95% of the screen and keeps its aspect ratio. For example, a
