@@ -497,9 +497,9 @@ public class DFE : deEngine
 		yield return new WaitForSeconds(0.1f);
 		isWin = true;
 		Tracking.MissionCompleted (gameType.ToString());
-		// Only type 5 reports the result to the server; its reply is a JSON object with string
+		// Only a quick match reports the result to the server; its reply is a JSON object with string
 		// "exp" and "gold" that are added to the local user.
-		if(gameType == 5)
+		if(gameType == (int)GameType.Match)
 		{
 			CloudNet.Win(s=>{
 				Dictionary<string,string> dic = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string,string>> (s);
@@ -536,7 +536,7 @@ public class DFE : deEngine
 		{
 			Tracking.MissionCompleted(gameType.ToString ());
 		}
-		if(gameType == 5)
+		if(gameType == (int)GameType.Match)
 		{
 			CloudNet.Lose(s=>{
 				Dictionary<string,string> dic = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string,string>> (s);

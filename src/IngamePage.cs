@@ -135,10 +135,10 @@ public class IngamePage : MonoBehaviour {
 	}
 
     void OnQuitClick(GameObject go) {
-        // In game type 5 online, the server is told about the escape first and the user record
+        // In a quick match online, the server is told about the escape first and the user record
         // refreshed; leaving happens on success or error alike. The quit is tracked right away,
         // before either callback.
-        if (BattleNet.isOnline && DFE.instance.gameType == 5) CloudNet.Escape(s => {
+        if (BattleNet.isOnline && DFE.instance.gameType == (int)GameType.Match) CloudNet.Escape(s => {
             GameData.UpdateUser(s);
             DFE.instance.LeaveGame();
         }, e => DFE.instance.LeaveGame());

@@ -107,9 +107,9 @@ public class Lobby : MonoBehaviour {
 		}
 
 		if(fitRoom != null){
-            BattleNet.JoinOrCreateRoom(fitRoom.name, num, new Hashtable() { { "t", 5 }, { "i", num == 4 }, { "l", GameData.user.lv } }, new string[] { "l" });
+            BattleNet.JoinOrCreateRoom(fitRoom.name, num, new Hashtable() { { "t", (int)GameType.Match }, { "i", num == 4 }, { "l", GameData.user.lv } }, new string[] { "l" });
 		}else{
-            BattleNet.CreateRoom(null, num, new Hashtable() { { "t", 5 }, { "i", num == 4 }, { "l", GameData.user.lv } }, new string[] { "l" });
+            BattleNet.CreateRoom(null, num, new Hashtable() { { "t", (int)GameType.Match }, { "i", num == 4 }, { "l", GameData.user.lv } }, new string[] { "l" });
         }
 	}
 
@@ -122,7 +122,7 @@ public class Lobby : MonoBehaviour {
 		int maxPlayers = 20;
 
 		Hashtable customProperty = new Hashtable();
-        customProperty.Add("t", 6);
+        customProperty.Add("t", (int)GameType.Private);
         customProperty.Add("i", num == 4);
 
 		BattleNet.CreateRoom(roomname, maxPlayers, customProperty, null, "private");

@@ -8,10 +8,9 @@ public class NameWin : MonoBehaviour
 	public GameObject btn_close;
 
 	/// <summary>
-	/// The same cost is shown, checked against gold locally and passed to tracking, where it is
-	/// written out as 50.
+	/// The same cost is shown, checked against gold locally and passed to tracking.
 	/// </summary>
-	int RenameCost = 50;
+	int RenameCost = Shop.PRICE_RENAME;
 
 	void Awake()
 	{
@@ -60,7 +59,7 @@ public class NameWin : MonoBehaviour
 
 		CloudNet.ReName(code_txt.text,s=>{
 			GameData.UpdateUser(s);
-			Tracking.ItemPurchase("重命名",1,50);
+			Tracking.ItemPurchase("重命名",1,RenameCost);
 			Close();
 		},e=>{
 			Alert.Init(e);

@@ -36,10 +36,10 @@ public class ResultPlayer : MonoBehaviour {
 		gameObject.SetActive (true);
         playerId = playerSyncData.playerId;
 		label.text = string.Format("{0}  Lv.{1}", playerSyncData.playerName, playerSyncData.lv);
-		// Rewards and the like button appear only for gameType 5; the gold and exp rewards are
+		// Rewards and the like button appear only for a quick match; the gold and exp rewards are
 		// shown on your own row.
-		info.text = (playerId == GameData.user.id && DFE.instance.gameType == 5) ? string.Format ("(g)+{0}           Exp +{1}", addgold, addexp) : string.Empty;
-		btn_like.gameObject.SetActive (playerId != GameData.user.id && DFE.instance.gameType == 5);
+		info.text = (playerId == GameData.user.id && DFE.instance.gameType == (int)GameType.Match) ? string.Format ("(g)+{0}           Exp +{1}", addgold, addexp) : string.Empty;
+		btn_like.gameObject.SetActive (playerId != GameData.user.id && DFE.instance.gameType == (int)GameType.Match);
         btn_friend.gameObject.SetActive(playerId != GameData.user.id);
     }
 
