@@ -17,9 +17,9 @@ public class CheckInWin : MonoBehaviour
 	{
 		CheckInWin win = GameObjectPool.Instantiate<CheckInWin>( "CheckInWin", HUD.instance.transform, Vector3.zero );
 		win.highlight.SetActive(false);
-		var array = GameData.config.userRewards;
-		for(int i=0;i<array.Length;i++){
-			var dict = array[i];
+		var userRewards = GameData.config.userRewards;
+		for(int i=0;i<userRewards.Length;i++){
+			var dict = userRewards[i];
 			// Assumes the rewards object has at least as many children as there are configured
 			// rewards.
 			UISprite item = win.rewards.GetChild(i).GetComponent<UISprite>();
@@ -32,10 +32,10 @@ public class CheckInWin : MonoBehaviour
 			}
 		}
 		
-		var dict2 = GameData.config.memberRewards;
+		var memberRewards = GameData.config.memberRewards;
 		// The text uses GameData.checkInLevel, not the parameter passed in.
 		win.content_txt.text = Localization.Format("checkin-content", GameData.checkInLevel);
-		win.info_txt.text =  dict2.ContainsKey("crystal") ? Localization.Format("checkin-member",dict2["crystal"]) : string.Empty;
+		win.info_txt.text =  memberRewards.ContainsKey("crystal") ? Localization.Format("checkin-member",memberRewards["crystal"]) : string.Empty;
 		// Member reward text is dimmed to half alpha for non-members but still shown.
 		win.info_txt.alpha =  GameData.user.isMember ? 1 : 0.5f;
 	}

@@ -378,8 +378,8 @@ public class DFE : deEngine
 		string layer = player.position == 1 || player.position == 3 ? "A" : "B"; //A B
 		// Example: position 3 spawns around (-8, -0.7); bases (id 16) sit exactly there, other
 		// units are scattered within 0.5 of that point.
-		Vector3 ppp = new Vector3 (px * 8, py * 0.7f, 0);
-		position = id == 16 ? ppp : ppp + (Vector3)Random.insideUnitCircle * 0.5f;
+		Vector3 spawnPoint = new Vector3 (px * 8, py * 0.7f, 0);
+		position = id == 16 ? spawnPoint : spawnPoint + (Vector3)Random.insideUnitCircle * 0.5f;
 		// Nothing is spawned when PayUnit returns false.
 		if(player.PayUnit(e))
 		{

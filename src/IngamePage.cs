@@ -277,8 +277,8 @@ public class IngamePage : MonoBehaviour {
         if (offset > 0) msg2.text = "[82FA58]+" + offset;
         else msg2.text = "[FA5858]" + offset;
 
-        TweenPosition apper = TweenPosition.Begin(msg2.gameObject, 0.8f, msg2.transform.localPosition + new Vector3(0, 35, 0));
-        apper.AddOnFinished(() => {
+        TweenPosition tp = TweenPosition.Begin(msg2.gameObject, 0.8f, msg2.transform.localPosition + new Vector3(0, 35, 0));
+        tp.AddOnFinished(() => {
             DestroyImmediate(msg2.gameObject);
         });
     }

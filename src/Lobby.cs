@@ -88,17 +88,17 @@ public class Lobby : MonoBehaviour {
 	/// created. "l" is exposed to the lobby so other clients can match on it.
 	/// </summary>
 	public void CreateFreeGame(int num){
-		List<RoomInfo> froomList = new List<RoomInfo>();
+		List<RoomInfo> freeRooms = new List<RoomInfo>();
 
 		foreach(RoomInfo r in BattleNet.roomList){
 			if(r.maxPlayers == num && r.maxPlayers > r.playerCount){
-				froomList.Add(r);
+				freeRooms.Add(r);
 			}
 		}
 
 		RoomInfo fitRoom = null;
 		int minLevel = int.MaxValue;
-		foreach(RoomInfo r in froomList){
+		foreach(RoomInfo r in freeRooms){
 			int value = Mathf.Abs(GameData.user.lv - r.customProperties.GetValue<int>("l", 0));
 			if(minLevel > value){
 				minLevel = value;

@@ -66,9 +66,9 @@ public class NoticeWin : MonoBehaviour
         // Panel height is derived from a 1140 width. For example, with a 16:9 aspect ratio it is
         // about 641, so the panel slides from 380 to 260.
         float aspect    = (float)Screen.width / Screen.height;
-        int   PanelW    = (int)(1140f / aspect);
-        startPoint = PanelW/2 + 60;
-        endPoint = PanelW/2 - 60;
+        int   panelHeight = (int)(1140f / aspect);
+        startPoint = panelHeight/2 + 60;
+        endPoint = panelHeight/2 - 60;
         transform.localPosition = new Vector3(0, startPoint, 0);
         TweenPosition.Begin(gameObject, 0.2f, new Vector3(0, endPoint, 0));
         // Auto-closes after 10 s. Close is triggered on the frame delay drops below 0, and only

@@ -350,7 +350,7 @@ public class PlayerSyncData
 			v = list.Count;
 			var dic = new Dictionary<int,int>();
 			Troop t;
-			int mconst = -1;
+			int mainId = -1;
 			int maxPopulation = 0;
 			while(v-- > 0)
 			{
@@ -366,56 +366,56 @@ public class PlayerSyncData
 				if(dic[t.id] > maxPopulation)
 				{
 					maxPopulation = dic[t.id];
-					mconst = t.id;
+					mainId = t.id;
 				}
 			}
-			if(mconst == 0) {
+			if(mainId == 0) {
 				v = (income < 500)?0:3;
-			}else if(mconst == 1) {
-				int[] list1 = {1,3,5};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 2){
-				int[] list1 = {1,4,6,7,8};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 3){
-				int[] list1 = {4,7,8};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 4){
-				int[] list1 = {1,6,8};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 5){
-				int[] list1 = {3,7,10};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 6){
-				int[] list1 = {5,6,9,10};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 7){
-				int[] list1 = {4,8,11};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 8){
-				int[] list1 = {3,5,9,13};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 9){
-				int[] list1 = {5,9,10,13};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 10){
-				int[] list1 = {8,11,13};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 11){
-				int[] list1 = {8,12,13};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 12){
-				int[] list1 = {5,10,12,13};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 13){
-				int[] list1 = {8,11,12,13,14};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 14){
-				int[] list1 = {8,11,12,13,14};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
-			}else if(mconst == 15){
-				int[] list1 = {8,11,12,13,14,15};
-				v = list1[(int)(UnityEngine.Random.value * list1.Length)];
+			}else if(mainId == 1) {
+				int[] choices = {1,3,5};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 2){
+				int[] choices = {1,4,6,7,8};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 3){
+				int[] choices = {4,7,8};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 4){
+				int[] choices = {1,6,8};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 5){
+				int[] choices = {3,7,10};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 6){
+				int[] choices = {5,6,9,10};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 7){
+				int[] choices = {4,8,11};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 8){
+				int[] choices = {3,5,9,13};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 9){
+				int[] choices = {5,9,10,13};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 10){
+				int[] choices = {8,11,13};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 11){
+				int[] choices = {8,12,13};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 12){
+				int[] choices = {5,10,12,13};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 13){
+				int[] choices = {8,11,12,13,14};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 14){
+				int[] choices = {8,11,12,13,14};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
+			}else if(mainId == 15){
+				int[] choices = {8,11,12,13,14,15};
+				v = choices[(int)(UnityEngine.Random.value * choices.Length)];
 			}else{
 				v = 0;
 				if(income > 1000)
@@ -435,8 +435,8 @@ public class PlayerSyncData
 
 		if(money>15000)
 		{
-			int[] list1 = {14,15};
-			v = list1[(int)(UnityEngine.Random.value * list1.Length)];
+			int[] choices = {14,15};
+			v = choices[(int)(UnityEngine.Random.value * choices.Length)];
 		}
 			id = v;
 	}

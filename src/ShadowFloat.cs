@@ -38,30 +38,30 @@ public struct ShadowFloat
   /// <summary>
   /// Returns a changed copy, so use x += n; x + n alone leaves x unchanged.
   /// </summary>
-  public static ShadowFloat operator+ (ShadowFloat value2, float num)
+  public static ShadowFloat operator+ (ShadowFloat value, float num)
   {
-    value2.cur += num;
-    return value2;
+    value.cur += num;
+    return value;
   }
-  public static ShadowFloat operator- (ShadowFloat value2, float num)
+  public static ShadowFloat operator- (ShadowFloat value, float num)
   {
-    value2.cur -= num;
-    return value2;
+    value.cur -= num;
+    return value;
   }
-  public static bool operator<= (ShadowFloat value2, float num)
+  public static bool operator<= (ShadowFloat value, float num)
   {
-    return value2.cur <= num;
+    return value.cur <= num;
   }
-  public static bool operator>= (ShadowFloat value2, float num)
+  public static bool operator>= (ShadowFloat value, float num)
   {
-    return value2.cur >= num;
+    return value.cur >= num;
   }
-  public static bool operator< (ShadowFloat value2, float num)
+  public static bool operator< (ShadowFloat value, float num)
   {
-    return value2.cur < num;
+    return value.cur < num;
   }
-  public static bool operator> (ShadowFloat value2, float num)
+  public static bool operator> (ShadowFloat value, float num)
   {
-    return value2.cur > num;
+    return value.cur > num;
   }
 }

@@ -42,50 +42,50 @@ public struct TimeNumber
     return "(" + cur + ", " + old + ")";
   }
 
-  public static TimeNumber operator+ (TimeNumber value2, float num)
+  public static TimeNumber operator+ (TimeNumber value, float num)
   {
     // Records the prior cur in old before changing it; - does the same.
-    value2.old = value2.cur;
-    value2.cur += num;
-    return value2;
+    value.old = value.cur;
+    value.cur += num;
+    return value;
   }
-  public static TimeNumber operator- (TimeNumber value2, float num)
+  public static TimeNumber operator- (TimeNumber value, float num)
   {
-    value2.old = value2.cur;
-    value2.cur -= num;
-    return value2;
+    value.old = value.cur;
+    value.cur -= num;
+    return value;
   }
-  public static bool operator<= (TimeNumber value2, float num)
+  public static bool operator<= (TimeNumber value, float num)
   {
-    return value2.cur <= num;
+    return value.cur <= num;
   }
-  public static bool operator>= (TimeNumber value2, float num)
+  public static bool operator>= (TimeNumber value, float num)
   {
-    return value2.cur >= num;
+    return value.cur >= num;
   }
-  public static bool operator< (TimeNumber value2, float num)
+  public static bool operator< (TimeNumber value, float num)
   {
-    return value2.cur < num;
+    return value.cur < num;
   }
-  public static bool operator> (TimeNumber value2, float num)
+  public static bool operator> (TimeNumber value, float num)
   {
-    return value2.cur > num;
+    return value.cur > num;
   }
 
   /// <summary>
   /// True when num lies strictly between old and cur in either direction. With old 1 and cur 3 it
   /// matches 2, but not 1 or 3.
   /// </summary>
-  public static bool operator== (TimeNumber value2, float num)
+  public static bool operator== (TimeNumber value, float num)
   {
-    if (value2.old < num && num < value2.cur)
+    if (value.old < num && num < value.cur)
       return true;
-    if (value2.old > num && num > value2.cur)
+    if (value.old > num && num > value.cur)
       return true;
     return false;
   }
-  public static bool operator!= (TimeNumber value2, float num)
+  public static bool operator!= (TimeNumber value, float num)
   {
-    return !(value2 == num);
+    return !(value == num);
   }
 }

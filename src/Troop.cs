@@ -32,9 +32,9 @@ public class Troop : deEntity
 	public float fireRangeY = 0.4f;
 	
 	private float spacing = 0.19f;
-	private float spacing2 = 0.0361f;
+	private float spacingSquared = 0.0361f;
 	
-	tk2dSprite yingzi;
+	tk2dSprite shadow;
 	
 	private Troop willTarget;
 	private int willDamage;
@@ -44,7 +44,7 @@ public class Troop : deEntity
 	void Awake () {
 		anim = GetComponent<tk2dSpriteAnimator>();
 		sprite = GetComponent<tk2dSprite>();
-		yingzi = gameObject.GetComponentInChildrenAtIndex<tk2dSprite>(0);
+		shadow = gameObject.GetComponentInChildrenAtIndex<tk2dSprite>(0);
 		anim.AnimationEventTriggered += AnimationEventDelegate;
 		isBoss = id == 16?true:false;
 	}
@@ -69,7 +69,7 @@ public class Troop : deEntity
 		DFE.instance.EntityBorn(this);
 		}
 		flagList.Add(this);
-		yingzi.color = new Color(0,0,0,1);
+		shadow.color = new Color(0,0,0,1);
 		isLive = true;
 	}
 	
@@ -231,7 +231,7 @@ public class Troop : deEntity
 		isLive = false;
 		play("dead");
 		SoundManager.PlaySFX("die");
-		yingzi.color = new Color(0,0,0,0);
+		shadow.color = new Color(0,0,0,0);
 		flagList.Remove(this);
 		gameObject.AddComponent<Die>();
 		DFE.instance.EntityDie(this);
@@ -255,7 +255,7 @@ public class Troop : deEntity
 				dx = a.x - b.x;
 				dy = a.y - b.y;
 				dis = dx * dx + dy * dy;
-				if(dis < spacing2)
+				if(dis < spacingSquared)
 				{
 					dis = Mathf.Sqrt(dis);
 					deep = (spacing - dis) * 0.5f;
