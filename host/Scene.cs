@@ -135,7 +135,7 @@ public static class Scene
 
     public static void Build()
     {
-        EnetityInfo[] units = CSV.ToClassArray<EnetityInfo>(Resources.Load<TextAsset>("grids").text);
+        EntityInfo[] units = CSV.ToClassArray<EntityInfo>(Resources.Load<TextAsset>("grids").text);
 
         GameObject bsGo = Obj("BuildSettings");
         BuildSettings bs = bsGo.AddComponent<BuildSettings>();
@@ -347,7 +347,7 @@ public static class Scene
         pi.selected = 1;
         pv.observed = pi;
         Register("Player", player);
-        foreach (EnetityInfo u in units)
+        foreach (EntityInfo u in units)
             foreach (string side in new[] { "A", "B" })
             {
                 GameObject t = Obj(side + u.ss);

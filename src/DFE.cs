@@ -368,7 +368,7 @@ public class DFE : deEngine
 
 		// The id indexes straight into the CSV-loaded array, so rows must be stored in id order
 		// starting at 0.
-		EnetityInfo e = grid.eneity[id];
+		EntityInfo e = grid.entities[id];
 
 		Vector3 position = Vector3.zero;
 		// Positions 1 and 3 belong to the left side and team A; 2 and 4 to the right and team B.
@@ -389,7 +389,7 @@ public class DFE : deEngine
 
 	public void EntityBorn(Troop troop)
 	{
-		EnetityInfo e = grid.eneity[troop.id];
+		EntityInfo e = grid.entities[troop.id];
 		troop.game = this;
 		troop.x = troop.transform.position.x;
 		troop.y = troop.transform.position.y;

@@ -2,17 +2,17 @@ using UnityEngine;
 
 public class Grid
 {
-	public EnetityInfo[] eneity;
+	public EntityInfo[] entities;
 
 	public void Init()
 	{
 		// Rows from the "grids" CSV resource; DFE reads this array with unit id as the index, so
 		// the row order must match the ids.
-		eneity = CSV.ToClassArray<EnetityInfo>(Resources.Load<TextAsset>("grids").text);
+		entities = CSV.ToClassArray<EntityInfo>(Resources.Load<TextAsset>("grids").text);
 	}
 }
 
-public class EnetityInfo
+public class EntityInfo
 {
 	public string name;
 	public int id;

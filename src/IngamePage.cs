@@ -41,7 +41,7 @@ public class IngamePage : MonoBehaviour {
 		UIEventListener.Get(quit_btn).onClick += OnQuitClick;
 
 		// The sibling index of each btnz entry is its unit id, used for selection and for the
-		// grid.eneity lookup; reordering children changes which unit a button means.
+		// grid.entities lookup; reordering children changes which unit a button means.
 		foreach(GameObject go in btnz) {
 			UIEventListener.Get(go).onClick += OnClick;
 			UIEventListener.Get(go).onDrag += onDrag;
@@ -176,7 +176,7 @@ public class IngamePage : MonoBehaviour {
 	}
 	
 	void SetTooltip(int id){
-		EnetityInfo e = gm.grid.eneity[id];
+		EntityInfo e = gm.grid.entities[id];
 		UILabel label = tip.GetComponentInChildren<UILabel>();
 		label.text = Localization.Format("trooptip", 
 		    Localization.Get(e.name),

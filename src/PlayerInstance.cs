@@ -301,7 +301,7 @@ public class PlayerSyncData
 		this.population = population;
 	}
 	
-	public bool PayUnit(EnetityInfo ei)
+	public bool PayUnit(EntityInfo ei)
 	{
 		if(this.money - ei.cost >= 0 && this.population - ei.population >= 0)
 		{

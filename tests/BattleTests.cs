@@ -45,7 +45,7 @@ public class BattleTests
     {
         new Play();
         PlayerSyncData p = DFE.instance.playerSyncData1;
-        EnetityInfo knight = DFE.instance.grid.eneity[5];
+        EntityInfo knight = DFE.instance.grid.entities[5];
         p.SetData(179, 100, 2);
         Assert.False(p.PayUnit(knight));
         p.SetData(180, 100, 1);
