@@ -117,11 +117,12 @@ public class Promotion : MonoBehaviour
         yield return www;
         // A failed download or data that is no image shows nothing, and clears the date so the
         // next start tries again.
-        image = new Texture2D(2, 2);
-        if(!string.IsNullOrEmpty(www.error) || !image.LoadImage(www.bytes)) {
+        Texture2D loaded = new Texture2D(2, 2);
+        if(!string.IsNullOrEmpty(www.error) || !loaded.LoadImage(www.bytes)) {
             PlayerPrefs.DeleteKey("PromotionDate");
             yield break;
         }
+        image = loaded;
         link = url;
         screenRect.width = Screen.width;
         screenRect.height = Screen.height;
