@@ -497,8 +497,8 @@ public class DFE : deEngine
 		yield return new WaitForSeconds(0.1f);
 		isWin = true;
 		Tracking.MissionCompleted (gameType.ToString());
-		// Only a quick match reports the result to the server; its reply is a JSON object with string
-		// "exp" and "gold" that are added to the local user.
+		// Only a quick match reports the result to the server; its reply is a JSON object with
+		// string "exp" and "gold" that are added to the local user.
 		if(gameType == (int)GameType.Match)
 		{
 			CloudNet.Win(s=>{
